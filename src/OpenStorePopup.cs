@@ -1,0 +1,67 @@
+using UnityEngine;
+using System.Xml.Serialization;
+using Photon;
+using ArabicSupport;
+
+public class OpenStorePopup : MonoBehaviour 
+{
+
+	public NGUIStoreBehaviour storeBehaviour;
+
+	public string title;
+	public string description;
+    public string[] chatBubbles = new string[8];
+
+	public bool localize = false;
+	public bool localizeDesc = false;
+
+	private string type;
+	private int id;
+
+	// Use this for initialization
+	void Awake () 
+	{
+		// The parent's name picks the item type for both the popup and analytics, so renaming a
+		// grid changes behaviour.
+		type = transform.parent.name;
+		// Needs an object name whose second space-separated word is an integer, like "Item 3",
+		// giving id 3; no space or a non-number throws here.
+		id = int.Parse(name.Split(new char[] {' '})[1]);
+	}
+	
+	void OnClick()
+	{
+		if(type == "ChatGrid"){
+			storeBehaviour.OpenPopup(transform, localize ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(title)) : title, localize ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(description)) : description, chatBubbles);
+		}else{
+			storeBehaviour.OpenPopup(transform, localize ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(title)) : title, localize ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(description)) : description);
+
+		}
+		
+		// Starts as Pack, so any parent name not matched below is recorded as a pack preview.
+		UnityAnalyticsIntegration.ItemType type_ = UnityAnalyticsIntegration.ItemType.Pack;
+		
+		switch (type)
+		{
+		case "ChatGrid":
+			type_ = UnityAnalyticsIntegration.ItemType.Chat;
+			break;
+		case "CardsGrid":
+			type_ = UnityAnalyticsIntegration.ItemType.Cards;
+			break;
+		case "AvatarsGrid":
+			type_ = UnityAnalyticsIntegration.ItemType.Avatar;
+			break;
+		case "PacksGrid":
+			type_ = UnityAnalyticsIntegration.ItemType.Pack;
+			break;
+		case "CurrencyGrid":
+			type_ = UnityAnalyticsIntegration.ItemType.Currency;
+			break;
+		default:
+			break;
+		}
+		
+		GlobalGameObject.game.analyticsManager.PreviewItem(id, GlobalGameObject.game.moneyManager.Money, type_);
+	}
+}
