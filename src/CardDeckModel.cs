@@ -36,6 +36,7 @@ using System.Collections.Generic;
                 }
                 foreach (CardValue cv in Enum.GetValues(typeof(CardValue)))
                 {
+                    addCard(new CardModel(cc, cv, null));
                 }
             }
         }

@@ -43,6 +43,7 @@ public class CardHand : CardSet
     public override void reset()
     {
         base.reset();
+        projects.Clear();
     }
 
     /// <summary>
@@ -315,7 +316,7 @@ public class CardHand : CardSet
             }
         }
 
-        projects.Sort();
+        projects.Sort((a, b) => b.CompareTo(a));
 
         if (projects.Count > 2)
         {

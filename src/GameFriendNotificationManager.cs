@@ -105,7 +105,7 @@ public class GameFriendNotificationManager
 		return oldJson;
 	}
 
-	public void AddFriends(string[] friendIds) {
+	public void AddFriends(params string[] friendIds) {
 		this.friendIds.AddRange(friendIds);
 		LoadFriendsDataFromKii();
 	}

@@ -88,6 +88,8 @@ public class GlobalGameObject : MonoBehaviour
 	#endregion
 		
 	public bool networkGame = true;
+	public LocalPlayer localPlayer = new LocalPlayer();
+	public List<PlayerMessage> PlayerMessageList;
 	
 	/// <summary>
 	/// The first instance becomes the global one and survives scene loads; any later copy destroys
@@ -100,6 +102,7 @@ public class GlobalGameObject : MonoBehaviour
 		{
 			DontDestroyOnLoad (gameObject);
 			game = this;
+			PlayerMessageList = new List<PlayerMessage> { new PlayerMessage(localPlayer) };
 
 
 

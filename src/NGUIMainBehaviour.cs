@@ -34,6 +34,7 @@ public class NGUIMainBehaviour : NGUIMenuBehaviour
 	private bool longCodeShown = false;
 
 	private static bool openedBefore = false;
+	GlobalGameObject game { get { return GlobalGameObject.game; } }
 
 
 	

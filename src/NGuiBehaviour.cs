@@ -635,7 +635,7 @@ public abstract class NGuiBehaviour : MonoBehaviour
                 break;
         }
 
-        return new GameProfileData(lastRank, highestRank, name, money, avatarIndex, elo, totalExp, noGames, gamesWon, highestElo);
+        return new GameProfileData(lastRank, highestRank, name, money, avatarIndex, totalExp, noGames, gamesWon, elo, highestElo);
     }
 
     public struct GameProfileData {
