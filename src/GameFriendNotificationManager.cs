@@ -77,8 +77,12 @@ public class GameFriendNotificationManager
 		GlobalGameObject.game.api.OnAskedForHelp += HandleNotification;
 		GlobalGameObject.game.api.OnFriendAccept += (message) => {
 			JsonObject json = new JsonObject(message.ToJson().GetString("stringifiedData"));
-			friendIds.Add(json.GetString("relatedUser"));
-			LoadFriendsDataFromKii();
+			string friendId = json.GetString("relatedUser");
+			// A friend list loaded after the accept already holds the id.
+			if (!friendIds.Contains(friendId)) {
+				friendIds.Add(friendId);
+				LoadFriendsDataFromKii();
+			}
 		};
 	}
 

@@ -611,11 +611,10 @@ public class GameNetworkController : MonoBehaviour {
 		foreach(HandCards hc in pcCards.Values) {
 			trickCards[(int)hc.handCardPosition] = (hc.cardObjects[hc.tableIndex]).GetComponent<Card>().Definition;
 			hc.RemoveCardOnTable(pcCards[winner].pos);
-			
-			if ((int)pcCards[winner].handCardPosition == 0)
-			{
-				SoundManager.PlaySFX("TrickWin",false,0f);	
-			}
+		}
+		if ((int)pcCards[winner].handCardPosition == 0)
+		{
+			SoundManager.PlaySFX("TrickWin",false,0f);	
 		}
 		nGui.ChangeLastTrick(trickCards);
 		foreach(Player p in model.players) {

@@ -137,8 +137,9 @@ public class NGUISettingsBehaviour : NGUIMenuBehaviour {
 				GlobalGameObject.game.Save();
 			}
 			else{
-				// On failure the toggle is flipped back to its previous state.
-				blockFriendRequests.value=!blockFriendRequests.value;
+				// On failure the toggle is flipped back to its previous state, without notifying, so
+				// the revert does not send the change again.
+				blockFriendRequests.Set(!blockFriendRequests.value, false);
 				GlobalGameObject.game.ShowMessage("Error changing block settings");
 			}
 		});
@@ -153,7 +154,7 @@ public class NGUISettingsBehaviour : NGUIMenuBehaviour {
 			}
 			else{
 				// Same revert as for friend requests.
-				blockGiftRequests.value=!blockGiftRequests.value;
+				blockGiftRequests.Set(!blockGiftRequests.value, false);
 				GlobalGameObject.game.ShowMessage("Error changing block settings");
 			}
 		});

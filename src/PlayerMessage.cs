@@ -1,16 +1,12 @@
-using System.Collections.Generic;
-
 namespace Assets.Scripts.GamePlayObjects.Containers
 {
 	/// <summary>
-	/// A message about a player of the other table game. It also holds the messages added to it, so
-	/// a player's entry in GlobalGameObject.PlayerMessageList collects that player's messages.
+	/// A message about a player of the other table game, kept in GlobalGameObject.PlayerMessageList.
+	/// A message adds further messages about its player to that list.
 	/// </summary>
 	public class PlayerMessage
 	{
 		public LocalPlayer Player;
-
-		List<PlayerMessage> messages = new List<PlayerMessage>();
 
 		public PlayerMessage()
 		{
@@ -21,19 +17,13 @@ namespace Assets.Scripts.GamePlayObjects.Containers
 			Player = player;
 		}
 
-		public List<PlayerMessage> Messages {
-			get { return messages; }
-		}
-
 		/// <summary>
-		/// A message added without a player becomes this holder's player's.
+		/// The message becomes this message's player's and joins the list.
 		/// </summary>
 		public void AddMessage(PlayerMessage message)
 		{
-			if (message.Player == null) {
-				message.Player = Player;
-			}
-			messages.Add(message);
+			message.Player = Player;
+			GlobalGameObject.game.PlayerMessageList.Add(message);
 		}
 	}
 }

@@ -46,6 +46,13 @@ public class UIToggle : MonoBehaviour
 		}
 	}
 
+	/// <summary>Sets the value; with notify false the onChange list is not run.</summary>
+	public void Set(bool state, bool notify = true)
+	{
+		if (notify) value = state;
+		else mValue = state;
+	}
+
 	/// <summary>Message sent by a tap on the toggle's object.</summary>
 	protected void OnClick() { if (enabled) value = !value; }
 }

@@ -282,7 +282,8 @@ namespace KiiServer
             d.highestElo = Math.Max(d.highestElo, d.elo);
             d.lastRank = d.elo;
             d.highestRank = Math.Max(d.highestRank, d.elo);
-            return UserReply(c.Me).Put("moneyReward", moneyReward).Put("expReward", expReward).Put("eloReward", eloReward);
+            // A loss's eloReward is the elo lost (the loss screen shows it after a minus sign).
+            return UserReply(c.Me).Put("moneyReward", moneyReward).Put("expReward", expReward).Put("eloReward", won ? eloReward : -eloReward);
         }
 
         static JsonObject AddFriendByCode(Call c)
