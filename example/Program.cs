@@ -10,6 +10,8 @@ namespace Host
         {
             Console.OutputEncoding = System.Text.Encoding.UTF8;
             Scenes.Start();
+            // The loading scene hands on to the menu and the account connects before the first command.
+            UnityEngine.Engine.Run(3);
             var commands = new Commands(Console.Out);
             Console.WriteLine("Type help for the commands.");
             string line;

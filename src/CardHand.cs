@@ -416,9 +416,8 @@ public class CardHand : CardSet
             projectCards.Clear();
         }
 
-        // Finally loop over 10's 
-        if (trump != CardColor.NONE)
-            AddSimilarCardsToList(CardValue.TEN, ref projectCards);
+        // Finally loop over 10's, a Hundred in Sun as in Hokm
+        AddSimilarCardsToList(CardValue.TEN, ref projectCards);
         if (projectCards.Count == 4 && !CardsAlreadyInAnotherProject(projectCards))
         {
             projects.Add(project);

@@ -17,7 +17,8 @@ public class GameExperienceManager {
 	
 	/// <summary>
 	/// Rebuilds level and progress from a lifetime total. Example: total 120 passes level 1 (51)
-	/// and level 2 (cumulative 105), giving level 3 with 15 exp into it.
+	/// and level 2 (cumulative 105), giving level 3 with 15 exp into it. A total that just finishes
+	/// a level starts the next one (51 gives level 2 with 0), as AddExperience does.
 	/// </summary>
 	public GameExperienceManager (int totalExperience)
 	{
@@ -29,7 +30,7 @@ public class GameExperienceManager {
 
 		int y;
 				
-		while ((y = GetExpFromLevel(this.level)) < totalExperience) {
+		while ((y = GetExpFromLevel(this.level)) <= totalExperience) {
 			exp = y;
 			this.level ++;
 		}

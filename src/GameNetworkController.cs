@@ -705,6 +705,7 @@ public class GameNetworkController : MonoBehaviour {
 							NetworkLoadingBehaviour.Instance.EndLoading();
 							// if nothing wrong happend,show loosing screen with updated changes
 							if (response.error == null) {
+								GlobalGameObject.game.moneyManager = new GameMoneyManager(response.user.money);
 								GlobalGameObject.game.experienceManager = new GameExperienceManager(response.user.exp);
 								GlobalGameObject.game.profileManager.lostGame();
 								GlobalGameObject.game.elo = response.user.elo;

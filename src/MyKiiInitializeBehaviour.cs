@@ -49,7 +49,6 @@ public class MyKiiInitializeBehaviour : MonoBehaviour
 		GlobalGameObject.game.dataRefreshed = false;
 
 		Kii.Initialize (appId, appKey);
-		GlobalGameObject.game.api.ListenForPushes ();
 
 		if (PlayerPrefs.HasKey ("token") && !string.IsNullOrEmpty (PlayerPrefs.GetString ("token"))) {
 			KiiUser.LoginWithToken (PlayerPrefs.GetString ("token"), delegate(KiiUser user, Exception e) {
@@ -146,6 +145,9 @@ public class MyKiiInitializeBehaviour : MonoBehaviour
 		}
 		game.friNotiManager = new GameFriendNotificationManager (user.friendIds);
 		game.friNotiManager.Notifications = new LinkedList<NGuiNotification> (response.notifications);
+		// Pushes are heard only from here on: a push taken before the data arrived would list its
+		// notification a second time.
+		game.api.ListenForPushes ();
 
 		game.outdatedVersion = CompareVersions (appVersion, response.version) < 0;
 		game.dataRefreshed = true;
