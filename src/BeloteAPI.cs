@@ -45,7 +45,6 @@ public class BeloteAPI
 	/// </summary>
 	public class BeloteAPIUser
 	{
-		public string id;
 		public string name;
 		public int money;
 		/// <summary>Total experience (GameExperienceManager works out the level).</summary>
@@ -91,19 +90,21 @@ public class BeloteAPI
 		public BeloteAPIUser user;
 	}
 
-	public class WinGameResponse : UserDataResponse
+	/// <summary>What a reported game changed besides the user.</summary>
+	public class GameResultResponse : UserDataResponse
 	{
-		public int moneyReward;
 		public int expReward;
 		public int eloReward;
 	}
 
-	/// <summary>moneyReward is the (negative) change of the coins: the stake lost.</summary>
-	public class LoseGameResponse : UserDataResponse
+	public class WinGameResponse : GameResultResponse
 	{
 		public int moneyReward;
-		public int expReward;
-		public int eloReward;
+	}
+
+	/// <summary>eloReward is the elo lost.</summary>
+	public class LoseGameResponse : GameResultResponse
+	{
 	}
 
 	public class CheckDailyBonusResponse
@@ -115,26 +116,17 @@ public class BeloteAPI
 		public int nextBonus;
 	}
 
-	/// <summary>money is the new balance, amount the bonus added.</summary>
+	/// <summary>money is the new balance.</summary>
 	public class ClaimDailyBonusResponse
 	{
 		public BeloteAPIError error;
 		public int money;
-		public int amount;
-		public BeloteAPIUser user;
-	}
-
-	/// <summary>amount is the bonus added.</summary>
-	public class VideoBonusResponse : UserDataResponse
-	{
-		public int amount;
 	}
 
 	/// <summary>The players ranked just above (beforeMe, best first) and just below (afterMe) the caller.</summary>
 	public class SurroundingLeaderboardResponse
 	{
 		public BeloteAPIError error;
-		public int rank;
 		public List<LeaderboardUser> beforeMe = new List<LeaderboardUser>();
 		public List<LeaderboardUser> afterMe = new List<LeaderboardUser>();
 	}
@@ -258,32 +250,26 @@ public class BeloteAPI
 	/// (GameConstants.levels); the server adds the coins, exp and elo it works out from it.
 	/// </summary>
 	public void WinGame(string gameId, int ourScore, int theirScore, int theirRank, int myRank, int roundsPlayed, APICallback<WinGameResponse> callback) {
-		Run("WinGame", GameArgs(gameId, ourScore, theirScore, theirRank, myRank, roundsPlayed), delegate(JsonObject reply, BeloteAPIError error) {
-			WinGameResponse response = new WinGameResponse();
-			response.error = error;
-			if (error == null) {
-				response.error = Read(delegate() {
-					response.user = ReadUser(reply.GetJsonObject("user"));
-					response.moneyReward = reply.GetInt("moneyReward");
-					response.expReward = reply.GetInt("expReward");
-					response.eloReward = reply.GetInt("eloReward");
-				});
-			}
-			Answer(callback, response);
-		});
+		ReportGame("WinGame", GameArgs(gameId, ourScore, theirScore, theirRank, myRank, roundsPlayed), new WinGameResponse(), callback);
 	}
 
 	/// <summary>Reports a lost online game; the server takes the stake's bid and adds exp, and takes elo.</summary>
 	public void LoseGame(string gameId, int ourScore, int theirScore, int theirRank, int myRank, int roundsPlayed, APICallback<LoseGameResponse> callback) {
-		Run("LoseGame", GameArgs(gameId, ourScore, theirScore, theirRank, myRank, roundsPlayed), delegate(JsonObject reply, BeloteAPIError error) {
-			LoseGameResponse response = new LoseGameResponse();
+		ReportGame("LoseGame", GameArgs(gameId, ourScore, theirScore, theirRank, myRank, roundsPlayed), new LoseGameResponse(), callback);
+	}
+
+	private void ReportGame<T>(string entry, JsonObject args, T response, APICallback<T> callback) where T : GameResultResponse {
+		Run(entry, args, delegate(JsonObject reply, BeloteAPIError error) {
 			response.error = error;
 			if (error == null) {
 				response.error = Read(delegate() {
 					response.user = ReadUser(reply.GetJsonObject("user"));
-					response.moneyReward = reply.GetInt("moneyReward");
 					response.expReward = reply.GetInt("expReward");
 					response.eloReward = reply.GetInt("eloReward");
+					WinGameResponse win = response as WinGameResponse;
+					if (win != null) {
+						win.moneyReward = reply.GetInt("moneyReward");
+					}
 				});
 			}
 			Answer(callback, response);
@@ -462,18 +448,8 @@ public class BeloteAPI
 	}
 
 	/// <summary>Adds the reward video's coins.</summary>
-	public void ClaimVideoBonus(APICallback<VideoBonusResponse> callback) {
-		Run("ClaimVideoBonus", new JsonObject(), delegate(JsonObject reply, BeloteAPIError error) {
-			VideoBonusResponse response = new VideoBonusResponse();
-			response.error = error;
-			if (error == null) {
-				response.error = Read(delegate() {
-					response.user = ReadUser(reply.GetJsonObject("user"));
-					response.amount = reply.GetInt("amount");
-				});
-			}
-			Answer(callback, response);
-		});
+	public void ClaimVideoBonus(APICallback<UserDataResponse> callback) {
+		RunForUser("ClaimVideoBonus", new JsonObject(), callback);
 	}
 
 	/// <summary>Whether today's bonus can be claimed, with the bonuses of yesterday, today and tomorrow.</summary>
@@ -501,8 +477,6 @@ public class BeloteAPI
 			if (error == null) {
 				response.error = Read(delegate() {
 					response.money = reply.GetInt("money");
-					response.amount = reply.GetInt("amount");
-					response.user = ReadUser(reply.GetJsonObject("user"));
 				});
 			}
 			Answer(callback, response);
@@ -519,7 +493,6 @@ public class BeloteAPI
 			response.error = error;
 			if (error == null) {
 				response.error = Read(delegate() {
-					response.rank = reply.GetInt("rank");
 					response.beforeMe = ReadRows(reply.GetJsonArray("beforeMe"));
 					response.afterMe = ReadRows(reply.GetJsonArray("afterMe"));
 				});
@@ -626,7 +599,6 @@ public class BeloteAPI
 
 	private static BeloteAPIUser ReadUser(JsonObject json) {
 		BeloteAPIUser user = new BeloteAPIUser();
-		user.id = json.GetString("id");
 		user.name = json.GetString("name");
 		user.money = json.GetInt("money");
 		user.exp = json.GetInt("exp");

@@ -143,11 +143,11 @@ public class GameModel
 
     /// <summary>
     /// Moves the deal on to the next player, who deals the next round; the player after him bids
-    /// first. Clears the round: hands (cards and projects), tricks won, the table and its pile,
-    /// the trump, the bid card and the taker. Team scores stay, and so does RefereeEngine's game
-    /// winner, unless newGame also puts the scores back to 0.
+    /// first. Clears the round: hands (cards and projects), the table and its pile, the trump, the
+    /// bid card and the taker. Team scores stay, and so does RefereeEngine's game winner. Every
+    /// caller passes false.
     /// </summary>
-    public void prepareNextRound(bool newGame)
+    public void prepareNextRound(bool b)
     {
         currentDistributer = getNextPlayer(currentDistributer);
         currentPlayer = getNextPlayer(currentDistributer);
@@ -156,12 +156,6 @@ public class GameModel
             p.hand.reset();
             p.IsTaker = false;
             p.HasEkka = false;
-        }
-        foreach (Team t in new Team[] { firstTeam, secondTeam })
-        {
-            t.CardStack.reset();
-            if (newGame)
-                t.resetScore();
         }
         table.Reset();
         table.Pile.reset();

@@ -43,7 +43,6 @@ namespace JsonOrg
 
         public int GetInt(string key) => checked((int)JsonValue.AsLong(Get(key), key));
 
-        public long GetLong(string key) => JsonValue.AsLong(Get(key), key);
 
         public bool GetBool(string key) => JsonValue.AsBool(Get(key), key);
 
@@ -68,7 +67,6 @@ namespace JsonOrg
 
         public JsonObject Put(string key, string value) => Set(key, value);
         public JsonObject Put(string key, int value) => Set(key, (long)value);
-        public JsonObject Put(string key, long value) => Set(key, value);
         public JsonObject Put(string key, bool value) => Set(key, value);
         public JsonObject Put(string key, JsonObject value) => Set(key, value);
         public JsonObject Put(string key, JsonArray value) => Set(key, value);

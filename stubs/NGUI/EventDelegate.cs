@@ -27,9 +27,6 @@ public class EventDelegate
 	public EventDelegate(Callback call) { mCallback = call; }
 	public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
 
-	public MonoBehaviour target => mTarget;
-	public string methodName => mCallback != null ? mCallback.Method.Name : mMethodName;
-
 	/// <summary>Calls the callback; false when there is nothing to call (destroyed target, unknown method).</summary>
 	public bool Execute()
 	{

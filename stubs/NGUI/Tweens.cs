@@ -153,11 +153,7 @@ public class TweenPosition : UITweener
 
 	public Vector3 value { get => transform.localPosition; set => transform.localPosition = value; }
 
-	protected override void OnUpdate(float factor, bool isFinished) => value = Lerp(from, to, factor);
-
-	/// <summary>Linear blend that gives b exactly at f = 1.</summary>
-	internal static Vector3 Lerp(Vector3 a, Vector3 b, float f) =>
-		f >= 1f ? b : new Vector3(a.x + (b.x - a.x) * f, a.y + (b.y - a.y) * f, a.z + (b.z - a.z) * f);
+	protected override void OnUpdate(float factor, bool isFinished) => value = factor >= 1f ? to : Vector3.Lerp(from, to, factor);
 }
 
 /// <summary>Scales its object's localScale.</summary>
@@ -168,7 +164,7 @@ public class TweenScale : UITweener
 
 	public Vector3 value { get => transform.localScale; set => transform.localScale = value; }
 
-	protected override void OnUpdate(float factor, bool isFinished) => value = TweenPosition.Lerp(from, to, factor);
+	protected override void OnUpdate(float factor, bool isFinished) => value = factor >= 1f ? to : Vector3.Lerp(from, to, factor);
 
 	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
 	{
@@ -187,7 +183,7 @@ public class TweenRotation : UITweener
 	public Vector3 to;
 
 	protected override void OnUpdate(float factor, bool isFinished) =>
-		transform.localRotation = Quaternion.Euler(TweenPosition.Lerp(from, to, factor));
+		transform.localRotation = Quaternion.Euler(factor >= 1f ? to : Vector3.Lerp(from, to, factor));
 }
 
 /// <summary>Colours the UIWidget on its object, or else the first one below it (alpha included, as a widget's colour holds it).</summary>
@@ -216,8 +212,7 @@ public class TweenColor : UITweener
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) =>
-		value = factor >= 1f ? to : new Color(from.r + (to.r - from.r) * factor, from.g + (to.g - from.g) * factor,
-			from.b + (to.b - from.b) * factor, from.a + (to.a - from.a) * factor);
+		value = factor >= 1f ? to : Color.Lerp(from, to, factor);
 
 	public static TweenColor Begin(GameObject go, float duration, Color color)
 	{

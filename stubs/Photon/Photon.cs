@@ -26,7 +26,7 @@ namespace ExitGames.Client.Photon
     }
 }
 
-public enum PhotonTargets { All, Others, MasterClient, AllViaServer }
+public enum PhotonTargets { Others, AllViaServer }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
@@ -307,7 +307,7 @@ public static class PhotonNetwork
 /// <summary>A networked object's view: sends RPCs to the [PunRPC] methods on its GameObject.</summary>
 public class PhotonView : MonoBehaviour
 {
-    /// <summary>All, AllViaServer and MasterClient reach this client on a later frame; Others reaches nobody (loopback).</summary>
+    /// <summary>AllViaServer reaches this client on a later frame; Others reaches nobody (loopback).</summary>
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
         if (target == PhotonTargets.Others) return;

@@ -11,13 +11,10 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        None = 0, Escape = 27, C = 99, W = 119, X = 120, Z = 122,
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Stationary, Ended }
 
     public struct Touch
     {
@@ -40,15 +37,12 @@ namespace UnityEngine
     public static class Time
     {
         internal const float Frame = 1f / 30f;
-        public static float time => (float)Engine.now;
         public static float deltaTime => Frame;
         public static float fixedDeltaTime => Frame;
         public static float smoothDeltaTime => Frame;
-        public static float realtimeSinceStartup => time;
-        public static int frameCount => Engine.FrameCount;
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -118,8 +112,6 @@ namespace UnityEngine
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
         public static float GetFloat(string key, float defaultValue = 0) =>
             Prefs.TryGetValue(key, out var v) && v is not string ? Convert.ToSingle(v) : defaultValue;
-        public static int GetInt(string key, int defaultValue = 0) =>
-            Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static string GetString(string key, string defaultValue = "") =>
             Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetFloat(string key, float value) => Set(key, value);
