@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -23,15 +22,7 @@ public class Pile
     public void reset()
     {
         unseen.Clear();
-        foreach (CardColor cc in Enum.GetValues(typeof(CardColor)))
-        {
-            if (cc == CardColor.NONE)
-                continue;
-            foreach (CardValue cv in Enum.GetValues(typeof(CardValue)))
-            {
-                unseen.Add(new CardModel(cc, cv, null));
-            }
-        }
+        unseen.AddRange(CardDeckModel.Instance.Cards);
         trumpColor = CardColor.NONE;
         kingPlayer = queenPlayer = null;
     }
@@ -45,8 +36,8 @@ public class Pile
     }
 
     /// <summary>
-    /// True when no unseen card of the card's colour ranks above it. The pile holds its own card
-    /// objects, so cards are matched by colour and value.
+    /// True when no unseen card of the card's colour ranks above it. The pile holds the shared
+    /// deck's card objects, so cards are matched by colour and value.
     /// </summary>
     public bool AmITheHighestColor(CardModel card)
     {
