@@ -1221,13 +1221,13 @@ public class GameNetworkController : MonoBehaviour {
 	
 	void BidCardChosenContinueGame()
 	{
+		doubleFactor = 2;
 		isBidding = false;
 		biddingRound=-1;
 		model.Table.Pile.DecideTrumpColor(model.TrumpColor);
 		ChangeTrumpImg(model.TrumpColor);
 		if (model.trumpColor != CardColor.NONE || ((model.firstTeam.score != null && model.firstTeam.score >= 100 && model.secondTeam.score != null && model.secondTeam.score < 100) ||
 			                                          (model.firstTeam.score != null && model.firstTeam.score < 100 && model.secondTeam.score != null && model.secondTeam.score >= 100))) {//a trump game, or a sun game where only one team has reached 100
-			doubleFactor = 2;
 			isDoubling = true;
 			doubler = null;
 			doublesPassed = 0;

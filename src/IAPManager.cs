@@ -1,4 +1,3 @@
-using UnityEngine;
 using UnityEngine.Purchasing;
 
 /// <summary>
@@ -26,11 +25,6 @@ public class IAPManager
 	public delegate void PurchaseCallback(bool success);
 
 	/// <summary>
-	/// True while a purchase waits for the store's answer; another purchase is refused meanwhile.
-	/// </summary>
-	bool purchasing = false;
-
-	/// <summary>
 	/// The store's product id of a coin pack.
 	/// </summary>
 	static string ProductId(int index)
@@ -39,23 +33,13 @@ public class IAPManager
 	}
 
 	/// <summary>
-	/// Buys pack index. Paid: its coins are added (and saved) and the callback hears true. Unpaid, an
-	/// unknown pack or a purchase already pending: the callback hears false.
+	/// Buys pack index. Paid: its coins are added (and saved) and the callback hears true. Unpaid: the
+	/// callback hears false.
 	/// </summary>
 	public void BuyCoins(int index, PurchaseCallback callback)
 	{
-		if (index < 0 || index >= CoinPacks.Length || purchasing) {
-			Debug.Log("Coin purchase refused: pack " + index + (purchasing ? ", another purchase pending" : ""));
-			if (callback != null) {
-				callback(false);
-			}
-			return;
-		}
-
-		purchasing = true;
 		int coins = CoinPacks[index];
 		AppStore.Purchase(ProductId(index), (PurchaseAnswer answer) => {
-			purchasing = false;
 			bool paid = answer == PurchaseAnswer.Paid;
 			if (paid) {
 				GlobalGameObject.game.moneyManager.AddMoneyAmount(coins);

@@ -88,12 +88,31 @@ namespace Tests
             Assert.Same(end.SecondTeam, referee.GameWinner);
         }
 
-        static void StartGame()
+        [Fact]
+        public void A_Sun_round_that_cannot_be_doubled_is_scored_once_after_a_doubled_round()
+        {
+            Isolated.NewWorld();
+            Isolated.Run(SunAfterDouble);
+        }
+
+        static void SunAfterDouble()
+        {
+            Play play = StartGame();
+            for (int t = 0; t < 120 && play.Find("GameNGUI/TakeBidCard") == null && play.Find("GameNGUI/TakeBidSuns") == null; t++)
+                play.Run("wait 0.5");
+            GameNetworkController.networkInstance.doubleFactor = 4;   // the round before was doubled
+            play.Run("click UI Root/GameNGUI/" + (play.Find("GameNGUI/TakeBidCard") != null ? "TakeBidCard" : "TakeBidSuns") + "/Sun");
+            // Both sides under 100: no doubling, so 68 against 62 make 14 and 12 of 26.
+            Assert.Equal((RoundResult.WON_CONTRACT, 14, 12), Score(Round(CardColor.NONE), "H* SA S10 SK SQ S9 S8 S7").Points);
+        }
+
+        static Play StartGame()
         {
             var play = new Play();
             play.Run("click UI Root/Language Menu/Arabic");
             play.StartBotGame();
             GameNetworkController.networkInstance.doubleFactor = 2;
+            return play;
         }
 
         static GameModel Round(CardColor trump)

@@ -46,7 +46,6 @@ public class FriendInfo
 {
     public string Name { get; internal set; }
     public bool IsOnline { get; internal set; }
-    public bool IsInRoom { get; internal set; }
     public string Room { get; internal set; }
 }
 
@@ -68,7 +67,6 @@ public class Room
 {
     public string name { get; }
     public int playerCount => PhotonNetwork.room == this ? 1 : 0;
-    public byte maxPlayers { get; }
     public bool open { get; set; }
     public bool visible { get; set; }
     public Hashtable customProperties { get; } = new Hashtable();
@@ -76,7 +74,6 @@ public class Room
     internal Room(string name, RoomOptions options)
     {
         this.name = name;
-        maxPlayers = options?.MaxPlayers ?? 0;
         open = options?.IsOpen ?? true;
         visible = options?.IsVisible ?? true;
         PhotonNetwork.Merge(customProperties, options?.CustomRoomProperties);
@@ -225,7 +222,7 @@ public static class PhotonNetwork
         Friends = friendsToFind.Select(name =>
         {
             bool me = name == playerName;
-            return new FriendInfo { Name = name, IsOnline = me, IsInRoom = me && room != null, Room = me && room != null ? room.name : "" };
+            return new FriendInfo { Name = name, IsOnline = me, Room = me && room != null ? room.name : "" };
         }).ToList();
         Callback("OnUpdatedFriendList");
         return true;
