@@ -276,9 +276,9 @@ public abstract class CardSet
         foreach (int idx in indecies)
         {
             CardModel card = cards[idx];
-            // Keeps the card that the current one beats, so this yields the lowest of the
+            // Keeps the card that beats the one kept so far, so this yields the highest of the
             // per-colour best cards.
-            if (maxCard.compareTo(card, trump) > 0)
+            if (maxCard.compareTo(card, trump) < 0)
             {
                 maxCard = card;
                 retIndex = idx;

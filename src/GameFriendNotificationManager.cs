@@ -165,6 +165,12 @@ public class GameFriendNotificationManager
 		if (friendIds.Count < 1) {
 			return;
 		}
+		// Friends cached by an earlier instance are listed at once; only the others are queried.
+		foreach (string id in friendIds) {
+			if (friendsDict.ContainsKey(id) && !friends.Contains(friendsDict[id])) {
+				friends.Add(friendsDict[id]);
+			}
+		}
 		KiiBucket bucket = Kii.Bucket("mydata");
 		List<string> queryFriendIds = UncachedFriends;
 		if (queryFriendIds.Count == 0) {
@@ -180,8 +186,11 @@ public class GameFriendNotificationManager
 			foreach (KiiObject o in (List<KiiObject>)result) {
 				NGuiFriend f = new NGuiFriend(o.GetString("_id"), o.GetString("name"),
 				                           o.GetInt("lastRank"), o.GetInt("highestRank"), o.GetInt("money"), o.GetInt("activeAvatar"), o.GetInt("exp"), o.GetInt("noGames"), o.GetInt("gamesWon"));
-				// Dictionary.Add throws if the id is already cached, for example when two loads
-				// overlap before either returns.
+				// Two loads that overlap before either returns bring the same friend twice; the
+				// second is skipped.
+				if (friendsDict.ContainsKey(o.GetString("_id"))) {
+					continue;
+				}
 				friendsDict.Add(o.GetString("_id"), f);
 				friends.Add(f);
 				Debug.Log("NguiName : " + o["name"]);

@@ -95,13 +95,13 @@ public class GameNetworkController : MonoBehaviour {
 	void Update () {
 		if (newUsScore < usScore) {
 			int speed = (usScore - newUsScore < 8)?10:50;
-			newUsScore += Time.fixedDeltaTime * speed;
+			newUsScore += Time.deltaTime * speed;
 			newUsScore = (newUsScore > usScore)?usScore:newUsScore;
 			tableScoreText[0].text = "" + (int)newUsScore;
 		}
 		if (newThemScore < themScore) {
 			int speed = (themScore - newThemScore < 8)?10:50;
-			newThemScore += Time.fixedDeltaTime * speed;
+			newThemScore += Time.deltaTime * speed;
 			newThemScore = (newThemScore > themScore)?themScore:newThemScore;
 			tableScoreText[1].text = "" + (int)newThemScore;
 		}

@@ -249,16 +249,24 @@ public class GlobalGameObject : MonoBehaviour
 	
 	public void Load() {
 
-		
-		// With no save file, every manager starts fresh.
+		PlayerData data = null;
 		if (File.Exists (Application.persistentDataPath + "/GameData.dat")) {
 			
 			BinaryFormatter bf = new BinaryFormatter ();
 			// The binder lets only PlayerData and int lists come out of the file.
 			bf.Binder = new PlayerDataBinder ();
 			FileStream file = File.Open (Application.persistentDataPath + "/GameData.dat", FileMode.Open);
-			PlayerData data = (PlayerData)bf.Deserialize (file);
-			file.Close ();
+			try {
+				data = (PlayerData)bf.Deserialize (file);
+			} catch (Exception e) {
+				Debug.Log ("The save file could not be read: " + e.Message);
+			} finally {
+				file.Close ();
+			}
+		}
+
+		// With no save file, or one that cannot be read, every manager starts fresh.
+		if (data != null) {
 
 			this.experienceManager = new GameExperienceManager (data.totalExp);
 			this.moneyManager = new GameMoneyManager (data.money);
@@ -300,7 +308,7 @@ public class GlobalGameObject : MonoBehaviour
 	public delegate void VoidDelegate();
 
 	/// <summary>
-	/// Any other type name in the file ends loading with a SerializationException.
+	/// Any other type name in the file ends its reading with a SerializationException.
 	/// </summary>
 	private sealed class PlayerDataBinder : SerializationBinder
 	{
@@ -347,6 +355,18 @@ public class GlobalGameObject : MonoBehaviour
 
 		[OptionalField()]
 		public DateTime moneyBoosterDate = DateTime.Now;
+
+		/// <summary>
+		/// Deserializing runs no field initializer, so an older save that lacks the optional fields
+		/// gets their defaults here.
+		/// </summary>
+		[OnDeserializing()]
+		private void SetOptionalDefaults(StreamingContext context) {
+			shortCode = string.Empty;
+			highestElo = 1000;
+			boosterDate = DateTime.Now;
+			moneyBoosterDate = DateTime.Now;
+		}
 
 		public PlayerData(int e, int m, int n, int w, int lost, int sci, int sai, int hr, 
 		                  int lr, string pn, DateTime? ln, 

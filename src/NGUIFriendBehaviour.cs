@@ -225,6 +225,11 @@ public class NGUIFriendBehaviour : MonoBehaviour {
 							GlobalGameObject.game.ShowMessage("Error removing friend");
 						}else{
 							GlobalGameObject.game.friNotiManager.RemoveFriend(fri.id);
+							// The row's dot and invite button leave the lists that the online poll walks.
+							onlineDots.Remove(container.FindDeepChild("online").GetComponent<UISprite>());
+							inviteBtns.Remove(container.FindDeepChild("invite").GetComponent<UIButton>());
+							onlineDotsDict.Remove(fri.id);
+							inviteBtnsDict.Remove(fri.id);
 							Destroy(container.gameObject);
 							grid.enabled = true;
 						}

@@ -71,6 +71,9 @@ public class NGUILeaderboardsBehaviour : MonoBehaviour {
 		Vector3 localOffset = target.localPosition + target.parent.localPosition;
 		localOffset.y += 50;
 		
+		// The clip offset moves the other way, so the clipped area stays in place on screen and the
+		// list scrolls inside it.
+		panel.clipOffset = (Vector3)panel.clipOffset + panel.transform.localPosition + localOffset;
 		panel.transform.localPosition = -localOffset;
 		Debug.Log(panel.clipOffset);
 	}

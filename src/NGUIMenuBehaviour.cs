@@ -29,6 +29,8 @@ public abstract class NGUIMenuBehaviour : MonoBehaviour
 		// panel is still transparent.
 		Reset();
 		TweenAlpha tweener=TweenAlpha.Begin(gameObject, fadeSpeed, 1);
+		// A Close still fading out on the same tween must not deactivate the menu when this fade ends.
+		tweener.onFinished.Clear();
 		if(callback!=null)
 		{			
 			EventDelegate del=null;

@@ -136,6 +136,9 @@ public class NGUINotificationBehaviour : MonoBehaviour
                         ShowInvitePopup(UnityConstants.ConvertToNGUIArabicText(string.Format(LocalizationManager.GetTermTranslation("GameInviteNotification"), notification.data.GetString("senderName"), notification.data.GetInt("level") + 1, notification.data.GetInt("bid"))));
                         break;
                     case NGuiNotification.NotiType.GameRefuse:
+                        // A refusal comes through the invite queue but is a plain notification: it
+                        // is not an invite to accept, and it holds back no later invite.
+                        currentServedInvite = null;
                         ShowNotificationPopup(UnityConstants.ConvertToNGUIArabicText(string.Format(LocalizationManager.GetTermTranslation("GameRefuseNotification"), notification.data.GetString("senderName"))));
                         break;
                     case NGuiNotification.NotiType.AskedForHelp:

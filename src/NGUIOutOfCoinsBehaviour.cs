@@ -73,13 +73,16 @@ public class NGUIOutOfCoinsBehaviour : MonoBehaviour
                     if (response.error == null)
                     {
                         GlobalGameObject.game.moneyManager.Money = response.user.money;
+                        // The 200 shown here is fixed text; the balance comes from the server response.
+                        GlobalGameObject.game.ShowMessage(ArabicFixer.Fix(string.Format(LocalizationManager.GetTermTranslation("Congrats, You've been rewarded {0} coins"), 200)), null);
+                    }
+                    else
+                    {
+                        GlobalGameObject.game.ShowMessage(ArabicFixer.Fix(string.Format(LocalizationManager.GetTermTranslation("Error loading reward video"))), null);
                     }
                 });
-                // The panel hides and the reward message shows before the claim answers, even if
-                // the claim fails.
+                // The panel hides before the claim answers; the message follows the claim's answer.
                 Hide();
-                // The 200 shown here is fixed text; the balance comes from the server response.
-                GlobalGameObject.game.ShowMessage(ArabicFixer.Fix(string.Format(LocalizationManager.GetTermTranslation("Congrats, You've been rewarded {0} coins"), 200)), null);
             }
             else
             {

@@ -116,12 +116,13 @@ public class NGUIStorePurchaseBehaviour : MonoBehaviour
                         NetworkLoadingBehaviour.Instance.EndLoading();
                         if (response.error == null) {
                             GlobalGameObject.game.moneyManager.Money = response.user.money;                            
+                            // Shown once the server has credited the claim. The amount shown is
+                            // fixed at 200.
+                            GlobalGameObject.game.ShowMessage(ArabicSupport.ArabicFixer.Fix(string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Congrats, You've been rewarded {0} coins"), 200)));
+                        } else {
+                            GlobalGameObject.game.ShowMessage(ArabicSupport.ArabicFixer.Fix(string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Error loading reward video"))));
                         }
                     });
-
-                    // Shown as soon as the ad reports success, without waiting for the server
-                    // claim. The amount shown is fixed at 200.
-                    GlobalGameObject.game.ShowMessage(ArabicSupport.ArabicFixer.Fix(string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Congrats, You've been rewarded {0} coins"), 200)));
                 } else {
                     GlobalGameObject.game.ShowMessage(ArabicSupport.ArabicFixer.Fix(string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Error loading reward video"))));
                     NetworkLoadingBehaviour.Instance.EndLoading();

@@ -197,7 +197,7 @@ public class NetworkSceneNGUIBehaviour : NGuiBehaviour
 		}
 	}
 
-	public virtual void ShowTableNGUI() {
+	public override void ShowTableNGUI() {
 		// The table cannot be opened before the game is hosted.
 		if(GameNetworkController.networkInstance.gameHosted == false) {
 			GlobalGameObject.game.ShowMessage("Game hasn't started yet");

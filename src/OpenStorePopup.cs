@@ -32,9 +32,9 @@ public class OpenStorePopup : MonoBehaviour
 	void OnClick()
 	{
 		if(type == "ChatGrid"){
-			storeBehaviour.OpenPopup(transform, localize ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(title)) : title, localize ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(description)) : description, chatBubbles);
+			storeBehaviour.OpenPopup(transform, localize ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(title)) : title, localizeDesc ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(description)) : description, chatBubbles);
 		}else{
-			storeBehaviour.OpenPopup(transform, localize ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(title)) : title, localize ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(description)) : description);
+			storeBehaviour.OpenPopup(transform, localize ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(title)) : title, localizeDesc ? ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(description)) : description);
 
 		}
 		

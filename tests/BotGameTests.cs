@@ -17,6 +17,7 @@ namespace Tests
             var play = new Play();
             play.Run("click UI Root/Language Menu/Arabic");
             play.StartBotGame();
+            Assert.Equal("" + new GameExperienceManager(10000).Level, play.Text("GameNGUI/Players/Player East/LevelContainer/Level"));   // Eggsboto's 10000 exp
             play.PlayToTheEnd();
 
             GameModel model = GameNetworkController.networkInstance.model;

@@ -20,7 +20,11 @@ namespace Tests
             var play = new Play();
             play.Run("click UI Root/Language Menu/Arabic");
             int before = GlobalGameObject.game.moneyManager.Money;
-            play.Run("click UI Root/Main Menu/Play Online", "click UI Root/Level Menu/Scroll View/Level_0", "wait 8");
+            play.Run("click UI Root/Main Menu/Play Online", "click UI Root/Level Menu/Scroll View/Level_0", "wait 2");
+            Assert.False(GameNetworkController.networkInstance.gameHosted);
+            play.Run("click UI Root/GameNGUI/Rounds");
+            play.Says("Game hasn't started yet");
+            play.Run("wait 6");
             Assert.Equal("GameScene", Engine.SceneName);
             Assert.True(GlobalGameObject.game.networkGame);
             Assert.True(GameNetworkController.networkInstance.model.Players.Count(p => p.ID <= 0) == 3, "bots take the empty seats");

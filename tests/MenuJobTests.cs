@@ -175,6 +175,16 @@ namespace Tests
             Assert.Null(play.Find("MessagePopup(Clone)"));
             Assert.False(play.Shown("Main Menu/Daily Bonus"));
             Assert.Equal("1100", play.Text("Main Menu/Coins"));
+
+            // A second menu tapped while the main menu fades out opens instead of the first; the
+            // first, opened later, stays open once its fade-in ends.
+            play.Tap(play.Get<UIButton>("Main Menu/Store"), 0);
+            play.Tap(play.Get<UIButton>("Main Menu/Settings"));
+            Assert.True(play.Shown("Settings Menu"));
+            play.Run("click UI Root/Settings Menu/Back");
+            play.Tap(play.Get<UIButton>("Main Menu/Store"), 0);
+            Engine.Run(0.4f);
+            Assert.Equal(1f, play.Get<UIPanel>("Store Menu").alpha);
         }
 
         [Fact]

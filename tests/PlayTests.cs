@@ -40,6 +40,21 @@ namespace Tests
         }
 
         [Fact]
+        public void A_bot_that_cannot_follow_throws_its_best_other_card_on_a_trick_its_partner_holds_for_sure()
+        {
+            var model = new GameModel();
+            model.TrumpColor = CardColor.HEART;
+            model.Table.Pile.DecideTrumpColor(CardColor.HEART);
+            Player[] p = model.Players;
+            model.Table.add(p[0], Deal.Card("S7"));
+            model.Table.add(p[1], Deal.Card("SA"));   // the bot's partner: no unseen spade beats it
+            model.Table.add(p[2], Deal.Card("S8"));
+            model.CurrentPlayer = p[3];
+            foreach (CardModel card in Deal.Cards("DK C10 D7")) p[3].hand.addCard(card);
+            Assert.Equal("[TEN CLUB]", p[3].hand.getCard(p[3].hand.AiPlayCard(3)).ToString());
+        }
+
+        [Fact]
         public void The_local_player_may_play_only_the_asked_colour_when_holding_it_else_any_card()
         {
             Isolated.NewWorld();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Host;
 using UnityEngine;
@@ -65,6 +64,7 @@ namespace Tests
             Isolated.NewWorld();
             Isolated.Run(PlayAndSave);
             Isolated.Run(RestartAndLoad);
+            Isolated.Run(StartOnARefusedSave);
         }
 
         static readonly DateTime Booster = new DateTime(2030, 1, 2, 3, 4, 5);
@@ -103,7 +103,16 @@ namespace Tests
 
             using (FileStream file = File.Create(Application.persistentDataPath + "/GameData.dat"))
                 new BinaryFormatter().Serialize(file, new List<string> { "not a save" });
-            Assert.Throws<SerializationException>(() => game.Load());
+        }
+
+        /// <summary>The save file is not read: the start goes on with fresh managers.</summary>
+        static void StartOnARefusedSave()
+        {
+            Scenes.Start();
+            Engine.Run(3);
+            Assert.Empty(Engine.Errors);
+            Assert.Empty(GlobalGameObject.game.aIManager.DefeatedBots);
+            Assert.True(GlobalGameObject.game.dataRefreshed);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.Json;
+using Host;
 using KiiCorp.Cloud.Storage;
 using UnityEngine;
 using Xunit;
@@ -185,7 +186,14 @@ namespace Tests
         [Fact]
         public void Leaderboards_list_the_players_around_me_and_the_top_players_and_open_a_profile()
         {
-            AcrossDevices(Leaderboards);
+            string dir = Isolated.NewWorld();
+            var steps = new[] { ("b", (Action)MenuSteps.StartOnly), ("a", Leaderboards), ("c", MenuSteps.StartOnly),
+                ("d", MenuSteps.StartOnly), ("e", MenuSteps.StartOnly), ("a", ScrolledToMyRow) };
+            foreach (var (device, body) in steps)
+            {
+                Isolated.Device(dir, device);
+                Isolated.Run(body);
+            }
         }
 
         static string[] BoardNames(Play play) =>
@@ -211,6 +219,18 @@ namespace Tests
             Assert.Equal(b.Str("name"), play.Text("Profile Menu/Name"));
         }
 
+        /// <summary>Four players rank above Zed: the list scrolls to Zed's row inside a clipped area that stays in place.</summary>
+        static void ScrolledToMyRow()
+        {
+            var play = MenuSteps.Start();
+            UIPanel view = Kit.Find("UI Root/Leaderboards/Scroll View").GetComponent<UIPanel>();
+            float clipped = view.transform.localPosition.y + view.clipOffset.y;
+            play.Run("click UI Root/Main Menu/Leaderboards", "wait 0.5");
+            Assert.Equal(5, Array.IndexOf(BoardNames(play), "Zed") + 1);
+            Assert.NotEqual(0, view.transform.localPosition.y);
+            Assert.Equal(clipped, view.transform.localPosition.y + view.clipOffset.y, 3);
+        }
+
         [Fact]
         public void Facebook_links_the_account_befriends_linked_friends_and_restores_the_account_after_a_logout()
         {
@@ -220,6 +240,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("GAME_FACEBOOK", "fb100:fb200");
             Isolated.Device(dir, "a");
             Isolated.Run(LinkLogOutAndRestore);
+            Isolated.Run(FriendsHandedOnWhileTheListLoads);
         }
 
         static void LinkFacebook()
@@ -248,6 +269,22 @@ namespace Tests
             Assert.Equal(me, KiiUser.CurrentUser.ID);
             Assert.Equal(MenuSteps.ServerFile().GetProperty("users").EnumerateArray().Single(u => u.Str("id") == me).Str("token"), PlayerPrefs.GetString("token"));
             Assert.Null(play.Find("Main Menu/Facebook"));
+
+            // The restored account's friend, loaded before the logout, is listed again.
+            play.Run("click UI Root/Main Menu/Menu", "click UI Root/Main Menu/Circle/Friends");
+            Assert.NotNull(play.Find(FriendRows + MenuSteps.Other().Str("name")));
+        }
+
+        /// <summary>A link hands on the user's friends (as LinkFacebook does) before the start's own load has returned.</summary>
+        static void FriendsHandedOnWhileTheListLoads()
+        {
+            Scenes.Start();
+            while (GlobalGameObject.game.friNotiManager == null) Engine.Step();
+            GameFriendNotificationManager friends = GlobalGameObject.game.friNotiManager;
+            friends.AddFriends(friends.friendIds.ToArray());
+            Engine.Run(1);
+            Assert.Empty(Engine.Errors);
+            Assert.Equal(new[] { MenuSteps.Id(MenuSteps.Other()) }, friends.friends.Select(f => f.id));
         }
     }
 }
