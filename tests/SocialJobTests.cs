@@ -279,7 +279,7 @@ namespace Tests
         static void FriendsHandedOnWhileTheListLoads()
         {
             Scenes.Start();
-            while (GlobalGameObject.game.friNotiManager == null) Engine.Step();
+            for (int frame = 0; frame < 300 && GlobalGameObject.game.friNotiManager == null; frame++) Engine.Step();
             GameFriendNotificationManager friends = GlobalGameObject.game.friNotiManager;
             friends.AddFriends(friends.friendIds.ToArray());
             Engine.Run(1);
