@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 4: a game against the computer.</summary>
+    /// <summary>A game against the computer.</summary>
     public class BotGameTests
     {
         [Fact]

@@ -70,13 +70,13 @@ namespace Tests
         [Fact]
         public void Friend_codes_already_added_not_found_and_blocked_are_refused()
         {
-            SocialJobTests.AcrossDevices(MenuSteps.StartOnly, RequestAndBlock, CodeErrors);
+            SocialTests.AcrossDevices(MenuSteps.StartOnly, RequestAndBlock, CodeErrors);
         }
 
         static void RequestAndBlock()
         {
             var play = MenuSteps.Start();
-            SocialJobTests.AddOther(play);
+            SocialTests.AddOther(play);
             play.Run("click UI Root/MessagePopup(Clone)/OK", "click UI Root/Friends/Close", "click UI Root/Main Menu/Settings",
                 "set UI Root/Settings Menu/Pages/Settings/Block Friend Requests on");
         }
@@ -85,7 +85,7 @@ namespace Tests
         {
             var play = MenuSteps.Start();
             string b = MenuSteps.Id(MenuSteps.Other());
-            SocialJobTests.AddOther(play);
+            SocialTests.AddOther(play);
             play.Says("Friend request sent");
             play.Run("click UI Root/Friends/Add Friend/Add");
             play.Says("Friend already added");

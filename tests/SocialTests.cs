@@ -8,8 +8,8 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 6, 7, 11, 12 and 16: friends, notifications, leaderboards, Facebook and gifts, across devices of one server.</summary>
-    public class SocialJobTests
+    /// <summary>Friends, notifications, leaderboards, Facebook and gifts, across devices of one server.</summary>
+    public class SocialTests
     {
         const string Friends = "UI Root/Friends/";
         const string FriendRows = "Friends/Scroller/Scroll View/Friends/";
@@ -91,7 +91,7 @@ namespace Tests
             Assert.Contains(Pushes(b), p => p.Str("topic") == "GameRefuse");
 
             play.Run("call NGUIOutOfCoinsBehaviour.Show", "click UI Root/Out Of Coins/Ask Friends", "click UI Root/" + FriendRows + "1-" + b.Str("name") + "/Buttons/ask");
-            Assert.Contains(MenuSteps.Other().GetProperty("notifications").EnumerateArray(), n => n.Int("type") == 3);
+            Assert.Contains(MenuSteps.Other().GetProperty("notifications").EnumerateArray(), n => n.Int("type") == (int)NGuiNotification.NotiType.AskedForHelp);
             Assert.NotNull(play.Find(FriendRows + "91-" + b.Str("name")));
 
             play.Run("click " + Friends + "Close", "click UI Root/Main Menu/Menu", "click UI Root/Main Menu/Circle/Friends");

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 5 (an online game at a stake) and 17 (the other table game's mechanics).</summary>
-    public class GameJobTests
+    /// <summary>An online game at a stake, and the other table game's mechanics.</summary>
+    public class GameTests
     {
         [Fact]
         public void An_online_game_at_a_stake_is_played_with_bots_and_its_end_is_reported_to_the_server()

@@ -73,8 +73,8 @@ namespace Tests
             user.GetProperty(field).EnumerateArray().Select(e => e.ToString()).ToArray();
     }
 
-    /// <summary>Jobs 1, 2, 3, 8, 9, 10, 13 and 15: the menus of one device.</summary>
-    public class MenuJobTests
+    /// <summary>The menus of one device.</summary>
+    public class MenuTests
     {
         [Fact]
         public void Start_makes_an_account_on_the_first_run_and_restores_it_on_the_next()
@@ -242,7 +242,7 @@ namespace Tests
         [Fact]
         public void The_profile_shows_the_player_changes_the_name_and_befriends_and_removes_another_user()
         {
-            SocialJobTests.AcrossDevices(OwnProfileAndAnother, AnotherProfileAsksBackAndRemoves);
+            SocialTests.AcrossDevices(OwnProfileAndAnother, AnotherProfileAsksBackAndRemoves);
         }
 
         static void OwnProfileAndAnother()
