@@ -58,7 +58,7 @@ namespace Assets.Scripts.GamePlay.Managers
 			} else if (FB.IsLoggedIn) {
 				callback(true);
 			} else {
-				FB.LogInWithReadPermissions(readPermissions, delegate(LoginResult result) {
+				FB.LogInWithReadPermissions(readPermissions, delegate(ILoginResult result) {
 					if (result.Error != null) {
 						Debug.Log("Facebook login failed: " + result.Error);
 					}
@@ -80,7 +80,7 @@ namespace Assets.Scripts.GamePlay.Managers
 				FB.ShareLink(new Uri(shareUrl + Application.bundleIdentifier),
 				             string.IsNullOrEmpty(title) ? "Baloot" : title,
 				             string.IsNullOrEmpty(description) ? "Play Baloot with me" : description,
-				             delegate(ShareResult result) {
+				             callback: delegate(IShareResult result) {
 					if (result.Error != null) {
 						Debug.Log("Facebook share failed: " + result.Error);
 					}
@@ -99,7 +99,7 @@ namespace Assets.Scripts.GamePlay.Managers
 					callback(null);
 					return;
 				}
-				FB.API("me/friends?fields=id&limit=" + limit, HttpMethod.GET, delegate(GraphResult result) {
+				FB.API("me/friends?fields=id&limit=" + limit, HttpMethod.GET, delegate(IGraphResult result) {
 					callback(result.Error == null ? ReadIds(result.ResultDictionary) : null);
 				});
 			});

@@ -47,24 +47,31 @@ namespace Facebook.Unity
         internal static void Set(AccessToken token) { CurrentAccessToken = token; }
     }
 
-    public class FacebookResult
+    public interface IResult
     {
         /// <summary>Null on success.</summary>
-        public string Error { get; internal set; }
+        string Error { get; }
     }
 
-    public sealed class LoginResult : FacebookResult
+    public interface ILoginResult : IResult
     {
-        public AccessToken AccessToken { get; internal set; }
+        AccessToken AccessToken { get; }
     }
 
-    public sealed class GraphResult : FacebookResult
+    public interface IGraphResult : IResult
     {
         /// <summary>The parsed answer: "data" is a list of objects, each a dictionary with an "id".</summary>
-        public IDictionary<string, object> ResultDictionary { get; internal set; }
+        IDictionary<string, object> ResultDictionary { get; }
     }
 
-    public sealed class ShareResult : FacebookResult { }
+    public interface IShareResult : IResult { }
+
+    class Result : ILoginResult, IGraphResult, IShareResult
+    {
+        public string Error { get; set; }
+        public AccessToken AccessToken { get; set; }
+        public IDictionary<string, object> ResultDictionary { get; set; }
+    }
 
     public static class FB
     {
@@ -83,12 +90,12 @@ namespace Facebook.Unity
         }
 
         /// <summary>Logs in as the GAME_FACEBOOK profile; refused (an Error) when it is unset or the SDK is not initialised.</summary>
-        public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<LoginResult> callback)
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             Console.WriteLine("Facebook: log in asking for " + string.Join(", ", permissions ?? Enumerable.Empty<string>()));
             Engine.Post(() =>
             {
-                var result = new LoginResult();
+                var result = new Result();
                 var token = IsInitialized ? AccessToken.FromEnvironment() : null;
                 if (!IsInitialized)
                     result.Error = "The SDK is not initialised";
@@ -115,13 +122,13 @@ namespace Facebook.Unity
         /// {"data": [{"id": friendId}, ...]} from the profile's friends. Anything else, or no login,
         /// answers an Error.
         /// </summary>
-        public static void API(string query, HttpMethod method, FacebookDelegate<GraphResult> callback)
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
         {
             Console.WriteLine("Facebook: " + method + " " + query);
             var token = AccessToken.CurrentAccessToken;
             Engine.Post(() =>
             {
-                var result = new GraphResult();
+                var result = new Result();
                 var q = (query ?? "").TrimStart('/').Split('?', 2);
                 if (token == null || token != AccessToken.CurrentAccessToken)
                     result.Error = "Not logged in";
@@ -146,9 +153,9 @@ namespace Facebook.Unity
         }
 
         /// <summary>Posts a link with a title and description to the logged-in profile's feed; an Error when logged out.</summary>
-        public static void ShareLink(Uri contentURL, string contentTitle, string contentDescription, FacebookDelegate<ShareResult> callback)
+        public static void ShareLink(Uri contentURL, string contentTitle, string contentDescription, FacebookDelegate<IShareResult> callback)
         {
-            var result = new ShareResult();
+            var result = new Result();
             if (!IsLoggedIn)
                 result.Error = "Not logged in";
             Console.WriteLine(result.Error == null
