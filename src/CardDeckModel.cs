@@ -58,33 +58,33 @@ using System.Collections.Generic;
 
         public virtual void shuffle()
         {
-            __Fisher_Yates_CardDeck_Shuffle(cards);
+            FisherYatesShuffle(cards);
         }
 
         /// <summary>
         /// Fisher–Yates: each position i swaps with a random index in [i, n), so every order is
         /// equally likely. The list is shuffled in place and the same list is returned.
         /// </summary>
-        private static List<CardModel> __Fisher_Yates_CardDeck_Shuffle(List<CardModel> aList)
+        private static List<CardModel> FisherYatesShuffle(List<CardModel> list)
         {
 
-            System.Random _random = new System.Random();
+            System.Random random = new System.Random();
 
-            CardModel myGO;
+            CardModel swap;
 
-            int n = aList.Count;
+            int n = list.Count;
             // An empty or one-card list comes back unchanged.
             for (int i = 0; i < n; i++)
             {
                 // NextDouble is below 1, so r stays below n. For example, n=52 and i=50 give r of
                 // 50 or 51.
-                int r = i + (int)(_random.NextDouble() * (n - i));
-                myGO = aList[r];
-                aList[r] = aList[i];
-                aList[i] = myGO;
+                int r = i + (int)(random.NextDouble() * (n - i));
+                swap = list[r];
+                list[r] = list[i];
+                list[i] = swap;
             }
 
-            return aList;
+            return list;
         }
 
         public virtual void addCards(CardSet cardSet)

@@ -30,14 +30,12 @@ public class CardHand : CardSet
 
     public override bool removeCard(CardModel card)
     {
-        bool cardRemoved = base.removeCard(card);
-        return cardRemoved;
+        return base.removeCard(card);
     }
 
     public override bool addCard(CardModel card)
     {
-        bool cardAdded = base.addCard(card);
-        return cardAdded;
+        return base.addCard(card);
     }
 
     public override void reset()
@@ -68,7 +66,7 @@ public class CardHand : CardSet
     /// <summary>
     /// True only when both opponents already have a card on the table this trick.
     /// </summary>
-    private bool NonTeamMatesPlayedAllTheirCards()
+    private bool NonTeamMatesPlayedThisTrick()
     {
         CardModel card1 = model.Table.getCard(model.getMyFirstNonTeamMate(model.CurrentPlayer));
         CardModel card2 = model.Table.getCard(model.getMySecondNonTeamMate(model.CurrentPlayer));
@@ -96,15 +94,15 @@ public class CardHand : CardSet
     /// </summary>
     private bool CompareMyTeamCardToCardsOnTheTable(int index)
     {
-        CardModel myTeamCard = cards[index];
+        CardModel myCard = cards[index];
         CardModel nonTeamCard = GetBestOfNonTeamMateCardsOnTable();
-        CardModel myTeamMate = model.Table.getCard(model.getMyTeamMate(model.CurrentPlayer));
+        CardModel myTeamMateCard = model.Table.getCard(model.getMyTeamMate(model.CurrentPlayer));
         CardComparator comparator = CardComparator.instance(model.TrumpColor, model.Table.AskedColor);
         // First, if team mate played before me
-        if (myTeamMate != null && comparator.Compare(myTeamMate, nonTeamCard) > 0)
+        if (myTeamMateCard != null && comparator.Compare(myTeamMateCard, nonTeamCard) > 0)
             return true;
-        // Otherwise, compare my team mate card with the non team mates cards
-        return (comparator.Compare(myTeamCard, nonTeamCard) > 0);
+        // Otherwise, compare my card with the non team mates cards
+        return (comparator.Compare(myCard, nonTeamCard) > 0);
     }
 
     private bool CompareMyCardToCardsOnTheTable(int index)
@@ -364,13 +362,13 @@ public class CardHand : CardSet
         return false;
     }
 
-    private void AddSimilarCardsToList(CardValue value, ref List<CardModel> AddedToList)
+    private void AddSimilarCardsToList(CardValue value, ref List<CardModel> list)
     {
         foreach (var card in cards)
         {
             if (card.value == value)
             {
-                AddedToList.Add(card);
+                list.Add(card);
             }
         }
     }
@@ -471,16 +469,15 @@ public class CardHand : CardSet
         int index = 0;
         if (model.Table.Empty)
         {
-            bool otherColorThanTrumpColorExits = containsOtherColorThan(model.trumpColor);
-            if (otherColorThanTrumpColorExits)
+            bool otherColorThanTrumpColorExists = containsOtherColorThan(model.trumpColor);
+            if (otherColorThanTrumpColorExists)
             {
                 // With doubleFactor 3 or 5, a leader holding non-trump cards leads the best of the
                 // first non-trump colour found.
                 if (GameNetworkController.networkInstance.doubleFactor == 3 || GameNetworkController.networkInstance.doubleFactor == 5)
                 {
                     IList<int> indecies = GetMyBestCardsWithoutTrumpColorIndex(trumpColor);
-                    index = indecies[0];
-                    return index;
+                    return indecies[0];
                 }
             }
             index = GetBestCardIndexWithColor(trumpColor, trumpColor);
@@ -508,14 +505,13 @@ public class CardHand : CardSet
         int index = 0;
         if (model.Table.Empty)
         {
-            bool otherColorThanTrumpColorExits = containsOtherColorThan(model.trumpColor);
-            if (otherColorThanTrumpColorExits)
+            bool otherColorThanTrumpColorExists = containsOtherColorThan(model.trumpColor);
+            if (otherColorThanTrumpColorExists)
             {
                 if (GameNetworkController.networkInstance.doubleFactor == 3 || GameNetworkController.networkInstance.doubleFactor == 5)
                 {
                     IList<int> indecies = GetMyBestCardsWithoutTrumpColorIndex(trumpColor);
-                    index = indecies[0];
-                    return index;
+                    return indecies[0];
                 }
             }
             index = GetBestCardIndexWithColor(trumpColor, trumpColor);
@@ -546,10 +542,10 @@ public class CardHand : CardSet
         int index = 0;
         if (model.Table.Empty)
         {
-            bool otherColorThanTrumpColorExits = containsOtherColorThan(model.trumpColor);
+            bool otherColorThanTrumpColorExists = containsOtherColorThan(model.trumpColor);
             // Trump is led only when the hand is all trump or the double rule does not apply, and
             // only if the top trump cannot be beaten from the pile.
-            if (!otherColorThanTrumpColorExits || (GameNetworkController.networkInstance.doubleFactor != 3 && GameNetworkController.networkInstance.doubleFactor != 5))
+            if (!otherColorThanTrumpColorExists || (GameNetworkController.networkInstance.doubleFactor != 3 && GameNetworkController.networkInstance.doubleFactor != 5))
             {
                 if (containsColor(trumpColor))
                 {
@@ -575,7 +571,7 @@ public class CardHand : CardSet
                 index = GetBestCardIndexWithColor(model.Table.AskedColor, trumpColor);
                 if (CompareMyTeamCardToCardsOnTheTable(index))
                 {
-                    if (!NonTeamMatesPlayedAllTheirCards())
+                    if (!NonTeamMatesPlayedThisTrick())
                     {
                         if (!CheckIfMyTeamMatePlayedHisBestCard())
                         {
@@ -591,7 +587,7 @@ public class CardHand : CardSet
             {
                 // When the trick is already safe for the partner, a high non-trump card is thrown
                 // to add points.
-                if (NonTeamMatesPlayedAllTheirCards() && CheckIfMyTeamMatePlayedHisBestCard())
+                if (NonTeamMatesPlayedThisTrick() && CheckIfMyTeamMatePlayedHisBestCard())
                 {
                     index = GetMyBestCardWithOutTrump(trumpColor);
                     if (index != -1)
@@ -617,8 +613,8 @@ public class CardHand : CardSet
         int index = 0;
         if (model.Table.Empty)
         {
-            bool otherColorThanTrumpColorExits = containsOtherColorThan(model.trumpColor);
-            if (!otherColorThanTrumpColorExits || (GameNetworkController.networkInstance.doubleFactor != 3 && GameNetworkController.networkInstance.doubleFactor != 5))
+            bool otherColorThanTrumpColorExists = containsOtherColorThan(model.trumpColor);
+            if (!otherColorThanTrumpColorExists || (GameNetworkController.networkInstance.doubleFactor != 3 && GameNetworkController.networkInstance.doubleFactor != 5))
             {
                 if (containsColor(trumpColor))
                 {
@@ -652,7 +648,7 @@ public class CardHand : CardSet
                     // A winning card is played when no opponent is left to act, when the partner
                     // holds the trick, or when nothing unseen can beat it. Otherwise the lowest
                     // card of the colour is played.
-                    if (NonTeamMatesPlayedAllTheirCards() || CheckIfMyTeamMatePlayedHisBestCard() || CompareMyCardToCardPileAndNonTeamMateHand(index))
+                    if (NonTeamMatesPlayedThisTrick() || CheckIfMyTeamMatePlayedHisBestCard() || CompareMyCardToCardPileAndNonTeamMateHand(index))
                         return index;
                     index = GetWorstCardIndexWithColor(model.Table.AskedColor, trumpColor);
                 }
@@ -661,7 +657,7 @@ public class CardHand : CardSet
             }
             else // torp it!
             {
-                if (NonTeamMatesPlayedAllTheirCards() && CheckIfMyTeamMatePlayedHisBestCard())
+                if (NonTeamMatesPlayedThisTrick() && CheckIfMyTeamMatePlayedHisBestCard())
                 {
                     index = GetMyBestCardWithOutTrump(trumpColor);
                     if (index != -1)
@@ -685,7 +681,7 @@ public class CardHand : CardSet
     /// points counting that card, or strong colour points (at least 20 with an outside ace, or
     /// above 34).
     /// </summary>
-    public bool RandomTakeCard()
+    public bool AiTakeCard()
     {
         if (GetColorCount(model.bidCard.color) >= 3 ||
             GetCardsSum(model.bidCard.color) + model.bidCard.getPoints(model.bidCard.color) > 45 ||
@@ -700,7 +696,7 @@ public class CardHand : CardSet
     /// No-trump bid: any colour of four or more cards that includes its ace, or two aces, or one
     /// ace with three tens.
     /// </summary>
-    public bool RandomTakeSun()
+    public bool AiTakeSun()
     {
         for (int i = 0; i < 4; i++)
         {
@@ -724,7 +720,7 @@ public class CardHand : CardSet
     /// Second-round bid: first colour, other than the proposed one, that meets the same strength
     /// tests. NONE means pass.
     /// </summary>
-    public CardColor RandomTakeColor()
+    public CardColor AiTakeColor()
     {
         for (int i = 0; i < 4; i++)
         {

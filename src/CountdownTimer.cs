@@ -17,8 +17,7 @@ public class CountdownTimer : MonoBehaviour {
 			System.TimeSpan t = countToTime-System.DateTime.Now;
 			// Days are folded into hours. For example, 1 day 2:03:04 shows "26:03:04". Once the
 			// target passes, each part clamps to 0, so the label shows "00:00:00" until Stop.
-			string timeText = string.Format ("{0:00}:{1:00}:{2:00}",Mathf.Max(0, t.Hours+t.Days*24), Mathf.Max(0, t.Minutes), Mathf.Max(0, t.Seconds));
-			lbl.text = timeText;
+			lbl.text = string.Format ("{0:00}:{1:00}:{2:00}",Mathf.Max(0, t.Hours+t.Days*24), Mathf.Max(0, t.Minutes), Mathf.Max(0, t.Seconds));
 		}
 	}
 	public void StartCountdown(System.DateTime time){

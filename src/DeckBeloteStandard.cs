@@ -18,33 +18,29 @@ public class DeckBeloteStandard : CardDeck {
 
     String[] suits = new String[] {"Heart", "Spade", "Diamond", "Club"};
 
-    List<CardDef> def = new List<CardDef>();
+    List<CardDef> defs = new List<CardDef>();
 
     for(int j = 0; j < suits.Length; j++) {
-      int k = j * 13;
-      String t = suits[j];
+      String suit = suits[j];
 
-      def.Add(new CardDef(Atlas, Stock, "A", t));
-      def.Add(new CardDef(Atlas, Stock, "7", t));
-      def.Add(new CardDef(Atlas, Stock, "8", t));
-      def.Add(new CardDef(Atlas, Stock, "9", t));
-      def.Add(new CardDef(Atlas, Stock, "10", t));
-      CardDef cJ = new CardDef(Atlas, Stock, "J", t);
-      def.Add(cJ);
-      CardDef cQ = new CardDef(Atlas, Stock, "Q", t);
-      def.Add(cQ);
-      CardDef cK = new CardDef(Atlas, Stock, "K", t);
-      def.Add(cK);
+      defs.Add(new CardDef(Atlas, Stock, "A", suit));
+      defs.Add(new CardDef(Atlas, Stock, "7", suit));
+      defs.Add(new CardDef(Atlas, Stock, "8", suit));
+      defs.Add(new CardDef(Atlas, Stock, "9", suit));
+      defs.Add(new CardDef(Atlas, Stock, "10", suit));
+      defs.Add(new CardDef(Atlas, Stock, "J", suit));
+      defs.Add(new CardDef(Atlas, Stock, "Q", suit));
+      defs.Add(new CardDef(Atlas, Stock, "K", suit));
     }
 
     // The array size is fixed at 32, matching 4 suits times 8 ranks; adding a rank or suit above
     // would overflow it.
     this.m_itemList = new CardDeck.DeckItem [32];
 
-    for(int i = 0; i < def.Count; i++) {
+    for(int i = 0; i < defs.Count; i++) {
       CardDeck.DeckItem item = new CardDeck.DeckItem();
       item.Count = 1;
-      item.Card = def[i]; 
+      item.Card = defs[i]; 
       this.m_itemList[i] = item;
     }
   }

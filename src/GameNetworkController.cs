@@ -115,8 +115,8 @@ public class GameNetworkController : MonoBehaviour {
 
 		Deck.Initialize();
 		Deck.Reset();
-		int[] answer = Deck.Shuffle ();
-		string result = UnityConstants.ConvertIntArrayToString (answer);
+		int[] swaps = Deck.Shuffle ();
+		string result = UnityConstants.ConvertIntArrayToString (swaps);
 		PhotonPlayer[] playerList = PhotonNetwork.playerList;
 		int[] ids = new int[4];
 		int i = 0;
@@ -145,10 +145,10 @@ public class GameNetworkController : MonoBehaviour {
 	void ReceiveNewDeck (string result)
 	{
 		Debug.Log("RECEIVED NEW DECK");
-		int[] data = UnityConstants.ConvertStringToIntArray (result);
+		int[] swaps = UnityConstants.ConvertStringToIntArray (result);
 		Deck.Initialize();
 		Deck.Reset();
-		Deck.ShuffleWithSwaps (data);
+		Deck.ShuffleWithSwaps (swaps);
 		projectWinningTeam = null;
 		StartNetworkGame();
 	}
@@ -248,8 +248,8 @@ public class GameNetworkController : MonoBehaviour {
 		}
 	}
 	
-	private HandCards CreateHandCards(bool type){
-		if (type) {
+	private HandCards CreateHandCards(bool isPlayer){
+		if (isPlayer) {
 			return (Instantiate (playerGameObject) as GameObject).GetComponent<PlayerHandCards>();		
 		} else {
 			ComputerHandCards c = (Instantiate (computerGameObject) as GameObject).GetComponent<ComputerHandCards>();
@@ -270,7 +270,7 @@ public class GameNetworkController : MonoBehaviour {
 	public void StartNetworkGame(){	
 		//get the bid
 		gameHosted = true;
-		startTempCode();
+		InitTable();
 
 		PhotonNetwork.isMessageQueueRunning = false;
 		StartCoroutine(distributeCardsFirstRound());
@@ -612,7 +612,7 @@ public class GameNetworkController : MonoBehaviour {
 			trickCards[(int)hc.handCardPosition] = (hc.cardObjects[hc.tableIndex]).GetComponent<Card>().Definition;
 			hc.RemoveCardOnTable(pcCards[winner].pos);
 		}
-		if ((int)pcCards[winner].handCardPosition == 0)
+		if (pcCards[winner].handCardPosition == HandCardPosition.SOUTH)
 		{
 			SoundManager.PlaySFX("TrickWin",false,0f);	
 		}
@@ -812,8 +812,7 @@ public class GameNetworkController : MonoBehaviour {
 	//set the bid card,the last thrown card by the deal;
 	protected internal virtual void setBidCard()
 	{
-		CardModel tempCard = Deck.PopCardModel();
-		model.BidCard = tempCard;
+		model.BidCard = Deck.PopCardModel();
 	}
 
 	protected internal virtual IEnumerator distributeCardsFirstRound()
@@ -917,15 +916,15 @@ public class GameNetworkController : MonoBehaviour {
 				Debug.Log("Ai turn "+i);
 				waitingForAI = true;
 				if (PhotonNetwork.isMasterClient) {
-					if (i<=3 && model.CurrentPlayer.hand.RandomTakeCard()) {
+					if (i<=3 && model.CurrentPlayer.hand.AiTakeCard()) {
 						StartCoroutine(TakeBidCardRoutine(true));
 						yield break;
-					} else if (i<=3 && model.CurrentPlayer.hand.RandomTakeSun()) {
+					} else if (i<=3 && model.CurrentPlayer.hand.AiTakeSun()) {
 						StartCoroutine(SunRoutine());
 						yield break;
 					} else if (i>3) {
 						CardColor col;
-						if ((col = model.CurrentPlayer.hand.RandomTakeColor())!=CardColor.NONE) {
+						if ((col = model.CurrentPlayer.hand.AiTakeColor())!=CardColor.NONE) {
 							StartCoroutine(TakeBidColorRoutine((byte)col));
 							yield break;
 						}
@@ -1330,26 +1329,26 @@ public class GameNetworkController : MonoBehaviour {
 	}
 	
 	
-	protected void startTempCode(){
+	protected void InitTable(){
 		ChangeTrumpImg(null);
 		ViewTableScore ();
 	}
 	protected void ViewTableScore(){
-		Transform table = GameObject.Find ("UI Root").transform.Find ("GameNGUI").transform.Find ("Table").transform;
+		Transform table = GameObject.Find ("UI Root").transform.Find ("GameNGUI").Find ("Table");
 		tableScoreText = new UILabel[4];
 		tableScoreText [0] = table.Find ("ScoreUs").gameObject.GetComponent<UILabel> ();
 		tableScoreText [1] = table.Find ("ScoreThem").gameObject.GetComponent<UILabel> ();
 		tableScoreText [2] = table.Find ("TotalUs").gameObject.GetComponent<UILabel> ();
 		tableScoreText [3] = table.Find ("TotalThem").gameObject.GetComponent<UILabel> ();
 	}
-	protected void ChangeTrumpImg(CardColor? name)
+	protected void ChangeTrumpImg(CardColor? color)
 	{
 		string trumpColor = "None";
-		if (name.HasValue) {
-			if (name == CardColor.NONE && name.HasValue) {
+		if (color.HasValue) {
+			if (color == CardColor.NONE) {
 				trumpColor = "Sun";
 			} else {
-				trumpColor = name.ToString ();
+				trumpColor = color.ToString ();
 				trumpColor = trumpColor[0] + trumpColor.Substring(1).ToLower();
 			}
 		}
@@ -1367,8 +1366,8 @@ public class GameNetworkController : MonoBehaviour {
 		if (PhotonNetwork.isMasterClient) {
 			Deck.Initialize();
 			Deck.Reset();
-			int [] answer = Deck.Shuffle ();
-			pv.RPC("ReceiveNewDeck", PhotonTargets.AllViaServer, UnityConstants.ConvertIntArrayToString (answer));
+			int [] swaps = Deck.Shuffle ();
+			pv.RPC("ReceiveNewDeck", PhotonTargets.AllViaServer, UnityConstants.ConvertIntArrayToString (swaps));
 		}
 	}
 	public void SendRematch() {

@@ -293,9 +293,9 @@ public abstract class NGuiBehaviour : MonoBehaviour
         {
             // Turns the enum name into a sprite prefix with only the first letter upper case. For
             // example, CLUB gives "Club", and the shown sprite is "Club-7".
-            string content = bidColors[i - 1].ToString()[0] + bidColors[i - 1].ToString().Substring(1).ToLower();
+            string suitPrefix = bidColors[i - 1].ToString()[0] + bidColors[i - 1].ToString().Substring(1).ToLower();
 
-            takeBidColor.transform.Find("Card" + i).GetComponent<UISprite>().spriteName = content + "-7";
+            takeBidColor.transform.Find("Card" + i).GetComponent<UISprite>().spriteName = suitPrefix + "-7";
             takeBidColor.transform.Find("Card" + i + "/Color" + i).GetChild(0).GetComponent<UILabel>().text = ArabicFixer.Fix(LocalizationManager.GetTermTranslation(bidColors[i - 1].ToString()));
         }
     }
@@ -355,8 +355,8 @@ public abstract class NGuiBehaviour : MonoBehaviour
     }
     public void PassColor()
     {
-        // A value of 4 is sent for passing, in place of a suit byte taken from bidColors.
-        GameNetworkController.networkInstance.TakeBidColor((byte)4);
+        // NONE is sent for passing, in place of a suit byte taken from bidColors.
+        GameNetworkController.networkInstance.TakeBidColor((byte)CardColor.NONE);
         HideMenus();
     }
 
@@ -744,10 +744,10 @@ public abstract class NGuiBehaviour : MonoBehaviour
             
             // Reset each slide-in tween to its start and leave it disabled, so the next
             // PlayForward replays from the start instead of from where it last stopped.
-            TweenPosition tp2 = child.GetComponent<TweenPosition>();
-            tp2.PlayForward();
-            tp2.ResetToBeginning();
-            tp2.enabled = false;
+            TweenPosition slideTween = child.GetComponent<TweenPosition>();
+            slideTween.PlayForward();
+            slideTween.ResetToBeginning();
+            slideTween.enabled = false;
         }
 
         projectsContainer.SetActive(true);
@@ -838,8 +838,8 @@ public abstract class NGuiBehaviour : MonoBehaviour
     {
         Transform playerContainer = playersContainer.FindChild("Player " + pos.ToString()[0] + pos.ToString().ToLower().Substring(1));
 
-        Transform proj1 = playerContainer.transform.Find("OverPanel/ProjectBubble/Projects/Project1").transform;
-        Transform proj2 = playerContainer.transform.Find("OverPanel/ProjectBubble/Projects/Project2").transform;
+        Transform proj1 = playerContainer.Find("OverPanel/ProjectBubble/Projects/Project1");
+        Transform proj2 = playerContainer.Find("OverPanel/ProjectBubble/Projects/Project2");
 
         for(int i = 0; i < 4; i++)
         {
@@ -973,20 +973,20 @@ public abstract class NGuiBehaviour : MonoBehaviour
         //INIT LABELS
         if (ourTitle == null)
         {
-            Transform performance = roundResultScreen.transform.Find("TableContent");
+            Transform tableContent = roundResultScreen.transform.Find("TableContent");
 
-            ourTitle = performance.transform.Find("Players/Us").GetComponent<UILabel>();
-            theirTitle = performance.transform.Find("Players/Them").GetComponent<UILabel>();
+            ourTitle = tableContent.Find("Players/Us").GetComponent<UILabel>();
+            theirTitle = tableContent.Find("Players/Them").GetComponent<UILabel>();
             // "team2" columns hold our side and "team1" columns hold theirs, both in the points
             // rows and in the rounded row.
-            ourPointsLabel = performance.transform.Find("Row Grid/Row1/Grid/team2").GetComponent<UILabel>();
-            theirPointsLabel = performance.transform.Find("Row Grid/Row1/Grid/team1").GetComponent<UILabel>();
-            ourGroundLabel = performance.transform.Find("Row Grid/Row2/Grid/team2").GetComponent<UILabel>();
-            theirGroundLabel = performance.transform.Find("Row Grid/Row2/Grid/team1").GetComponent<UILabel>();
-            ourSumLabel = performance.transform.Find("Row Grid/Row8/Grid/team2").GetComponent<UILabel>();
-            theirSumLabel = performance.transform.Find("Row Grid/Row8/Grid/team1").GetComponent<UILabel>();
-            ourRoundedLabel = performance.transform.Find("Row9/Grid/team2").GetComponent<UILabel>();
-            theirRoundedLabel = performance.transform.Find("Row9/Grid/team1").GetComponent<UILabel>();
+            ourPointsLabel = tableContent.Find("Row Grid/Row1/Grid/team2").GetComponent<UILabel>();
+            theirPointsLabel = tableContent.Find("Row Grid/Row1/Grid/team1").GetComponent<UILabel>();
+            ourGroundLabel = tableContent.Find("Row Grid/Row2/Grid/team2").GetComponent<UILabel>();
+            theirGroundLabel = tableContent.Find("Row Grid/Row2/Grid/team1").GetComponent<UILabel>();
+            ourSumLabel = tableContent.Find("Row Grid/Row8/Grid/team2").GetComponent<UILabel>();
+            theirSumLabel = tableContent.Find("Row Grid/Row8/Grid/team1").GetComponent<UILabel>();
+            ourRoundedLabel = tableContent.Find("Row9/Grid/team2").GetComponent<UILabel>();
+            theirRoundedLabel = tableContent.Find("Row9/Grid/team1").GetComponent<UILabel>();
 
             ourProjectLabels = new UILabel[5];
             theirProjectLabels = new UILabel[5];
@@ -995,8 +995,8 @@ public abstract class NGuiBehaviour : MonoBehaviour
             // shown.
             for (int i = 0; i < 5; i++)
             {
-                ourProjectLabels[i] = performance.transform.Find(string.Format("Row Grid/Row{0}/Grid/team2", (i + 3))).GetComponent<UILabel>();
-                theirProjectLabels[i] = performance.transform.Find(string.Format("Row Grid/Row{0}/Grid/team1", (i + 3))).GetComponent<UILabel>();
+                ourProjectLabels[i] = tableContent.Find(string.Format("Row Grid/Row{0}/Grid/team2", (i + 3))).GetComponent<UILabel>();
+                theirProjectLabels[i] = tableContent.Find(string.Format("Row Grid/Row{0}/Grid/team1", (i + 3))).GetComponent<UILabel>();
             }
         }
 

@@ -71,8 +71,8 @@ public class NetworkSceneNGUIBehaviour : NGuiBehaviour
 		// of read from the network.
 		int id = GameNetworkController.networkInstance.GetIdFromPosition(pos);
 		if(id < 0) {
-			int relAI = GameNetworkController.networkInstance.GetAIForDifficulty(pos);
-			data = GetAiProfile(relAI);
+			int aiIndex = GameNetworkController.networkInstance.GetAIForDifficulty(pos);
+			data = GetAiProfile(aiIndex);
         }
 		else {
 			GlobalGameObject.game.analyticsManager.ViewedProfileIngame();
@@ -103,7 +103,7 @@ public class NetworkSceneNGUIBehaviour : NGuiBehaviour
 		base.ShowBubble(pos, selectedPack, chatToSend);
 		
 		// not displaying to enemy players for now
-		if((int)pos == 0)
+		if(pos == HandCardPosition.SOUTH)
 			GameNetworkController.networkInstance.SendChat(selectedPack, chatToSend);
 	}
 
@@ -142,8 +142,8 @@ public class NetworkSceneNGUIBehaviour : NGuiBehaviour
 				}
 			});
 		} else {
-			int relAI = GameNetworkController.networkInstance.GetAIForDifficulty(pos);
-			GameProfileData data = GetAiProfile(relAI);
+			int aiIndex = GameNetworkController.networkInstance.GetAIForDifficulty(pos);
+			GameProfileData data = GetAiProfile(aiIndex);
 			GlobalGameObject.game.ShowMessage(data.name + " " + ArabicFixer.Fix(LocalizationManager.GetTermTranslation("doesn't befriend humans")));
 		}
 	}
@@ -160,8 +160,8 @@ public class NetworkSceneNGUIBehaviour : NGuiBehaviour
 			}
 		}
 		else {
-			int relAI = GameNetworkController.networkInstance.GetAIForDifficulty(pos);
-			GameProfileData data = GetAiProfile(relAI);
+			int aiIndex = GameNetworkController.networkInstance.GetAIForDifficulty(pos);
+			GameProfileData data = GetAiProfile(aiIndex);
 			GlobalGameObject.game.ShowMessage(data.name + " " + ArabicFixer.Fix(LocalizationManager.GetTermTranslation("doesn't accept gifts from humans")));
 		}
 	}

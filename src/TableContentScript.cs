@@ -20,13 +20,13 @@ public class TableContentScript : MonoBehaviour{
 	public void ReloadRows() {
 		TableRoundScore tableRoundScore = GameNetworkController.networkInstance.tableRoundScore;
 		
-		int rowsToAdd = tableRoundScore.roundsPlayed;
+		int roundsPlayed = tableRoundScore.roundsPlayed;
 		
 		int team1Sum = 0;
 		int team2Sum = 0;
 		
 		// More rows than rounds means a previous game's table, so everything is rebuilt.
-		if(rows.Count > rowsToAdd) {
+		if(rows.Count > roundsPlayed) {
 			// need to start over
 			// the only reason why rows would be larger is when user played a game before and
 			// is queing for a new one
@@ -36,10 +36,10 @@ public class TableContentScript : MonoBehaviour{
 			rows = new List<GameObject>();
 		}
 		
-		for(int i = 0; i < rowsToAdd; i++) {
+		for(int i = 0; i < roundsPlayed; i++) {
 			// makes the table look normal, by dabbling the score by the rounds played
-			int num1 = ((i == 0) ? tableRoundScore.team1[i] : tableRoundScore.team1[i] - tableRoundScore.team1[i - 1]);
-			int num2 = ((i == 0) ? tableRoundScore.team2[i] : tableRoundScore.team2[i] - tableRoundScore.team2[i - 1]);
+			int team1Points = ((i == 0) ? tableRoundScore.team1[i] : tableRoundScore.team1[i] - tableRoundScore.team1[i - 1]);
+			int team2Points = ((i == 0) ? tableRoundScore.team2[i] : tableRoundScore.team2[i] - tableRoundScore.team2[i - 1]);
 			
 			// Existing rows are left as they are; only new rounds get a row.
 			if(rows.Count <= i) {
@@ -48,21 +48,21 @@ public class TableContentScript : MonoBehaviour{
 				newObject.SetActive(true);
 				
 				Transform trans = newObject.transform.Find("Grid");
-				trans.Find("team1").transform.GetComponent<UILabel>().text = num1 + "";
-				trans.Find("team2").transform.GetComponent<UILabel>().text = num2 + "";
+				trans.Find("team1").GetComponent<UILabel>().text = team1Points + "";
+				trans.Find("team2").GetComponent<UILabel>().text = team2Points + "";
 				newObject.transform.Find("Round Grid/1").GetComponent<UILabel>().text = "  " + (i + 1);
 			}
-			team1Sum += num1;
-			team2Sum += num2;
+			team1Sum += team1Points;
+			team2Sum += team2Points;
 		}
 		
 		// The sum row is shown only with two or more rounds and is moved last so the grid places
 		// it below them.
-		if(rowsToAdd > 1) {
+		if(roundsPlayed > 1) {
 			sum.SetActive(true);
 			Transform trans = sum.transform.Find("Grid");
-			trans.Find("team1").transform.GetComponent<UILabel>().text = team1Sum + "";
-			trans.Find("team2").transform.GetComponent<UILabel>().text = team2Sum + "";
+			trans.Find("team1").GetComponent<UILabel>().text = team1Sum + "";
+			trans.Find("team2").GetComponent<UILabel>().text = team2Sum + "";
 			sum.transform.SetSiblingIndex(roundsGrid.transform.childCount - 1);
 			roundsGrid.Reposition();
 		}

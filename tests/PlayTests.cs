@@ -12,31 +12,31 @@ namespace Tests
         [Fact]
         public void A_bot_takes_the_bid_card_with_three_of_its_colour_45_points_or_20_in_it_with_an_ace_outside()
         {
-            Assert.True(Deal.Hand("H7 H8 HQ S7 D8", "HK").RandomTakeCard());
-            Assert.True(Deal.Hand("H9 S10 D10 C10 CK", "H7").RandomTakeCard());   // 48 points, the hearts as trump
-            Assert.False(Deal.Hand("H9 S10 D10 CQ CK", "H7").RandomTakeCard());  // 41
-            Assert.True(Deal.Hand("HJ H7 SA D7 C8", "H8").RandomTakeCard());
-            Assert.False(Deal.Hand("HJ H7 S7 D7 C8", "H8").RandomTakeCard());
+            Assert.True(Deal.Hand("H7 H8 HQ S7 D8", "HK").AiTakeCard());
+            Assert.True(Deal.Hand("H9 S10 D10 C10 CK", "H7").AiTakeCard());   // 48 points, the hearts as trump
+            Assert.False(Deal.Hand("H9 S10 D10 CQ CK", "H7").AiTakeCard());  // 41
+            Assert.True(Deal.Hand("HJ H7 SA D7 C8", "H8").AiTakeCard());
+            Assert.False(Deal.Hand("HJ H7 S7 D7 C8", "H8").AiTakeCard());
         }
 
         [Fact]
         public void A_bot_bids_Sun_with_four_of_a_colour_and_its_ace_two_aces_or_an_ace_and_three_tens()
         {
-            Assert.True(Deal.Hand("HA H7 H8 H9 S7").RandomTakeSun());
-            Assert.False(Deal.Hand("H7 H8 H9 H10 SA").RandomTakeSun());
-            Assert.True(Deal.Hand("HA SA D7 D8 C7").RandomTakeSun());
-            Assert.True(Deal.Hand("HA S10 D10 C10 C7").RandomTakeSun());
-            Assert.False(Deal.Hand("HA S10 D10 C7 C8").RandomTakeSun());
+            Assert.True(Deal.Hand("HA H7 H8 H9 S7").AiTakeSun());
+            Assert.False(Deal.Hand("H7 H8 H9 H10 SA").AiTakeSun());
+            Assert.True(Deal.Hand("HA SA D7 D8 C7").AiTakeSun());
+            Assert.True(Deal.Hand("HA S10 D10 C10 C7").AiTakeSun());
+            Assert.False(Deal.Hand("HA S10 D10 C7 C8").AiTakeSun());
         }
 
         [Fact]
         public void A_bot_names_in_the_second_round_a_strong_colour_other_than_the_bid_cards()
         {
-            Assert.Equal(CardColor.NONE, Deal.Hand("H7 H8 H9 S7 S8", "HK").RandomTakeColor());
-            Assert.Equal(CardColor.SPADE, Deal.Hand("S7 S8 S9 D7 D8", "HK").RandomTakeColor());
+            Assert.Equal(CardColor.NONE, Deal.Hand("H7 H8 H9 S7 S8", "HK").AiTakeColor());
+            Assert.Equal(CardColor.SPADE, Deal.Hand("S7 S8 S9 D7 D8", "HK").AiTakeColor());
             // 20 points in spades: the bid card, if an ace, is the ace outside that the taker will hold.
-            Assert.Equal(CardColor.SPADE, Deal.Hand("SJ S7 D7 D8 C7", "HA").RandomTakeColor());
-            Assert.Equal(CardColor.NONE, Deal.Hand("SJ S7 D7 D8 C7", "HK").RandomTakeColor());
+            Assert.Equal(CardColor.SPADE, Deal.Hand("SJ S7 D7 D8 C7", "HA").AiTakeColor());
+            Assert.Equal(CardColor.NONE, Deal.Hand("SJ S7 D7 D8 C7", "HK").AiTakeColor());
         }
 
         [Fact]
