@@ -119,9 +119,9 @@ public class GameChatBehaviour : MonoBehaviour {
 
             // With "Pack_3" the id is 3, checked against the owned chat ids; unowned packs are
             // greyed out and show the buy prompt.
-            int owner = int.Parse(child.name.Split('_')[1]);
+            int packId = int.Parse(child.name.Split('_')[1]);
 
-            if(!GlobalGameObject.game.storeManager.ChatOwned.Contains(owner))
+            if(!GlobalGameObject.game.storeManager.ChatOwned.Contains(packId))
             {
                 child.GetComponent<UISprite>().color = Color.gray;
                 child.Find("BuyIt").gameObject.SetActive(true);
@@ -165,7 +165,7 @@ public class GameChatBehaviour : MonoBehaviour {
     {
         selectedPack = selectedChat = -1;
         // Centres the wheel where the press began.
-        chatContainer.transform.position = (Vector2)uiCam.ScreenToWorldPoint(InputPos);
+        chatContainer.position = (Vector2)uiCam.ScreenToWorldPoint(InputPos);
         TweenAlpha.Begin(chatContainer.gameObject, fadeDuration, 1f);
     }
 
@@ -191,7 +191,7 @@ public class GameChatBehaviour : MonoBehaviour {
         // First time selecting or not?
         if (selectedPack == -1)
         {
-            selection.transform.position = pack.position;
+            selection.position = pack.position;
             TweenAlpha.Begin(selection.gameObject, fadeDuration, 1);
         }
         else

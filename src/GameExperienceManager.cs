@@ -24,18 +24,18 @@ public class GameExperienceManager {
 	{
 		this.totalExperience = totalExperience;
 
-		int exp = 0;
+		int passedLevelsExp = 0;
 
 		this.level = 1;
 
-		int y;
+		int levelEndExp;
 				
-		while ((y = GetExpFromLevel(this.level)) <= totalExperience) {
-			exp = y;
+		while ((levelEndExp = GetExpFromLevel(this.level)) <= totalExperience) {
+			passedLevelsExp = levelEndExp;
 			this.level ++;
 		}
 		
-		this.exp = totalExperience - exp;
+		this.exp = totalExperience - passedLevelsExp;
 
 			
 	}

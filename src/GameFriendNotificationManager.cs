@@ -35,7 +35,7 @@ public class GameFriendNotificationManager
 			Debug.Log("NOTIII " + lastSeenNotification);
 
 			foreach (NGuiNotification notification in notifications) {
-				if (lastSeenNotification != null && lastSeenNotification != null && notification.time > lastSeenNotification) {
+				if (lastSeenNotification != null && notification.time > lastSeenNotification) {
 					newNotificationCount++;
 				}
 			}

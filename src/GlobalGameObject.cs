@@ -134,9 +134,9 @@ public class GlobalGameObject : MonoBehaviour
 			I2.Loc.LocalizationManager.LocalizeAll ();
 		
 			Debug.Log ("Language !! " + I2.Loc.LocalizationManager.CurrentLanguage);
-			List<string> lanngg = I2.Loc.LocalizationManager.GetAllLanguages ();
-			foreach (string l in lanngg) {
-				Debug.Log (l);
+			List<string> languages = I2.Loc.LocalizationManager.GetAllLanguages ();
+			foreach (string language in languages) {
+				Debug.Log (language);
 			}
 			Application.targetFrameRate = 30;
 
@@ -173,7 +173,7 @@ public class GlobalGameObject : MonoBehaviour
 
 
 		confirmTo = d;
-		GameObject confirm = (GameObject)NGUITools.AddChild (GameObject.Find ("UI Root"),
+		GameObject confirm = NGUITools.AddChild (GameObject.Find ("UI Root"),
 		                                                     (GameObject)Resources.Load ("ConfirmationPopup"));
 		confirm.GetComponent<ConfirmationPopup>().customMessage = customMessage;
 	}
@@ -190,7 +190,7 @@ public class GlobalGameObject : MonoBehaviour
 	}	
 
 	public void LoadScene(string sceneName) {
-		GameObject loadingScene = (GameObject)NGUITools.AddChild (GameObject.Find ("UI Root"), (GameObject)Resources.Load ("SceneLoading"));
+		GameObject loadingScene = NGUITools.AddChild (GameObject.Find ("UI Root"), (GameObject)Resources.Load ("SceneLoading"));
 		SceneLoadingBehaviour scriptloadingScene = loadingScene.GetComponent<SceneLoadingBehaviour> ();
 		scriptloadingScene.Load (sceneName);
 	}
@@ -203,7 +203,7 @@ public class GlobalGameObject : MonoBehaviour
 		if (!String.IsNullOrEmpty(I2.Loc.LocalizationManager.GetTermTranslation(message)))
 			message = ArabicSupport.ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation(message));
 
-		GameObject mess = (GameObject)NGUITools.AddChild(GameObject.Find("UI Root"),
+		GameObject mess = NGUITools.AddChild(GameObject.Find("UI Root"),
 
 		                                                 (GameObject)Resources.Load("MessagePopup"));
 		MessagePopup messScript = mess.GetComponent<MessagePopup>();

@@ -38,8 +38,8 @@ public class InGameProfile : MonoBehaviour {
 
         #region GAMES WON
         sliderParent = sliders[1].transform;
-        sliderParent.Find("Table").transform.Find("Score1").GetComponent<UILabel>().text = "" + gamesWon;
-        sliderParent.Find("Table").transform.Find("Score2").GetComponent<UILabel>().text = "/" + noGames + "  ";
+        sliderParent.Find("Table").Find("Score1").GetComponent<UILabel>().text = "" + gamesWon;
+        sliderParent.Find("Table").Find("Score2").GetComponent<UILabel>().text = "/" + noGames + "  ";
         sliders[1].GetComponentInChildren<UITable>().repositionNow = true;
         float gamesWonPercentage = GetPercentage(gamesWon, noGames);
         // The shown percentage is truncated, so 2 wins of 3 games reads 66%.
@@ -49,8 +49,8 @@ public class InGameProfile : MonoBehaviour {
 
         #region GAMES LOST
         sliderParent = sliders[2].transform;
-        sliderParent.Find("Table").transform.Find("Score1").GetComponent<UILabel>().text = "" + (noGames - gamesWon);
-        sliderParent.Find("Table").transform.Find("Score2").GetComponent<UILabel>().text = "/" + noGames + "  ";
+        sliderParent.Find("Table").Find("Score1").GetComponent<UILabel>().text = "" + (noGames - gamesWon);
+        sliderParent.Find("Table").Find("Score2").GetComponent<UILabel>().text = "/" + noGames + "  ";
         sliders[2].GetComponentInChildren<UITable>().repositionNow = true;
         float gamesLostPercentage = GetPercentage(noGames - gamesWon, noGames);
         sliderParent.Find("Percentage").GetComponent<UILabel>().text = (int)(gamesLostPercentage * 100f) + "%";

@@ -139,10 +139,7 @@ public class NGUILeaderboardsBehaviour : MonoBehaviour {
 		}
     }
 	
-	/// <summary>
-	/// The rank parameter receives the elo value, so the label shows elo.
-	/// </summary>
-	Transform AddLeaderboardItem(string id, string name, int avatarIndex, int rank, bool isMyProfile = false){
+	Transform AddLeaderboardItem(string id, string name, int avatarIndex, int elo, bool isMyProfile = false){
 		Transform childObj = NGUITools.AddChild(grid.gameObject, leaderboardItem).transform;
 		childObj.gameObject.SetActive(true);
 		
@@ -161,7 +158,7 @@ public class NGUILeaderboardsBehaviour : MonoBehaviour {
 		}
 		
 		UILabel rankLbl = childObj.Find("labels/Rank").GetComponent<UILabel>();
-		rankLbl.text = rank + "";
+		rankLbl.text = elo + "";
 		if(isMyProfile){
 			rankLbl.color = Color.yellow; // set rank label to yellow
 		}

@@ -142,8 +142,8 @@ public class NGUIMainBehaviour : NGUIMenuBehaviour
 		{
 			// The activeSelf checks make each state change apply once instead of restarting tweens
 			// every frame.
-			if (!connectingSprite.gameObject.activeSelf){
-				connectingSprite.gameObject.SetActive(true);
+			if (!connectingSprite.activeSelf){
+				connectingSprite.SetActive(true);
 				connectingTweener.GetComponent<UIWidget>().alpha = 1.0f;
 				connectingTweener.enabled = false;
 				connectingLabel.alpha = 1.0f;
@@ -152,8 +152,8 @@ public class NGUIMainBehaviour : NGUIMenuBehaviour
 		}
 		else
 		{
-			if (connectingSprite.gameObject.activeSelf){
-				connectingSprite.gameObject.SetActive(false);
+			if (connectingSprite.activeSelf){
+				connectingSprite.SetActive(false);
 			}
 
 			if (game.photonManager.connected)

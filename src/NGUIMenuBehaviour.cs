@@ -10,7 +10,7 @@ public abstract class NGUIMenuBehaviour : MonoBehaviour
 	private UIPanel panel;
 	protected MenuManager menuManager;
 	public delegate void VoidCallback();
-	private float fadeSpeed=0.2F;
+	private float fadeDuration=0.2F;
 
 	public void Init()
 	{
@@ -28,7 +28,7 @@ public abstract class NGUIMenuBehaviour : MonoBehaviour
 		// Reset runs after activation but before the fade-in, so the content is filled while the
 		// panel is still transparent.
 		Reset();
-		TweenAlpha tweener=TweenAlpha.Begin(gameObject, fadeSpeed, 1);
+		TweenAlpha tweener=TweenAlpha.Begin(gameObject, fadeDuration, 1);
 		// A Close still fading out on the same tween must not deactivate the menu when this fade ends.
 		tweener.onFinished.Clear();
 		if(callback!=null)
@@ -48,7 +48,7 @@ public abstract class NGUIMenuBehaviour : MonoBehaviour
 	public void Close(VoidCallback callback=null)
 	{
 		// The object is deactivated only when the fade-out ends. The callback runs after that.
-		TweenAlpha tweener=TweenAlpha.Begin(gameObject, fadeSpeed, 0);
+		TweenAlpha tweener=TweenAlpha.Begin(gameObject, fadeDuration, 0);
 		EventDelegate del=null;
 		del=new EventDelegate(()=>{
 			gameObject.SetActive(false);

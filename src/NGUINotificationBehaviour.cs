@@ -302,13 +302,13 @@ public class NGUINotificationBehaviour : MonoBehaviour
 
         // A refusal carrying "show" set to "false" and the room id of the invite, sent back to the
         // inviting user.
-        NGuiNotification accepteNotification = new NGuiNotification(
+        NGuiNotification refuseNotification = new NGuiNotification(
             "-1",
             NGuiNotification.NotiType.GameRefuse,
             KiiUser.CurrentUser.ID,
             System.DateTime.Now,
             new JsonObject().Put("senderName", GlobalGameObject.game.userName).Put("show", "false").Put("roomId", currentServedInvite.data.GetString("roomId")));
-        KiiPushMessageData data = new KiiPushMessageData().Put("stringifiedData", UnityConstants.ConvertNGuiNotificationToJsonObject(accepteNotification).ToString());
+        KiiPushMessageData data = new KiiPushMessageData().Put("stringifiedData", UnityConstants.ConvertNGuiNotificationToJsonObject(refuseNotification).ToString());
         // The send result is ignored; the player gets no message if the refusal is not delivered.
         GlobalGameObject.game.api.SendNotificationToUser(currentServedInvite.relatedUser, "GameRefuse", data, (success) => { });
     }

@@ -78,7 +78,7 @@ public class NGUIOutOfCoinsBehaviour : MonoBehaviour
                     }
                     else
                     {
-                        GlobalGameObject.game.ShowMessage(ArabicFixer.Fix(string.Format(LocalizationManager.GetTermTranslation("Error loading reward video"))), null);
+                        GlobalGameObject.game.ShowMessage(ArabicFixer.Fix(LocalizationManager.GetTermTranslation("Error loading reward video")), null);
                     }
                 });
                 // The panel hides before the claim answers; the message follows the claim's answer.
@@ -86,7 +86,7 @@ public class NGUIOutOfCoinsBehaviour : MonoBehaviour
             }
             else
             {
-                GlobalGameObject.game.ShowMessage(ArabicFixer.Fix(string.Format(LocalizationManager.GetTermTranslation("Error loading reward video"))), null);
+                GlobalGameObject.game.ShowMessage(ArabicFixer.Fix(LocalizationManager.GetTermTranslation("Error loading reward video")), null);
                 NetworkLoadingBehaviour.Instance.EndLoading();
             }
         });

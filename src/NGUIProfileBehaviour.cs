@@ -37,33 +37,33 @@ public class NGUIProfileBehaviour : NGUIMenuBehaviour {
 
 		GameExperienceManager exp=GlobalGameObject.game.experienceManager;
 		GameProfileManager prof=GlobalGameObject.game.profileManager;
-		Transform transform=null;
+		Transform slider=null;
 
 		//1.Exp System
-		transform=sliders[0].transform;
-		transform.Find("Level").GetComponent<UILabel>().text="Lv. "+exp.Level;
+		slider=sliders[0].transform;
+		slider.Find("Level").GetComponent<UILabel>().text="Lv. "+exp.Level;
 		// This is a fraction from 0 to 1. For example, 30 exp of 120 gives 0.25, shown as "25%".
 		float percentage=GetPercentage(exp.Exp, exp.GetLevelExp());
-		transform.Find("Percentage").GetComponent<UILabel>().text=(int)(percentage*100)+"%";
-		transform.GetComponentInChildren<UIProgressBar>().value=percentage;
+		slider.Find("Percentage").GetComponent<UILabel>().text=(int)(percentage*100)+"%";
+		slider.GetComponentInChildren<UIProgressBar>().value=percentage;
 
 		//2. Win Loss System
-		transform=sliders[1].transform;
-		transform.Find("Table").transform.Find("Score1").GetComponent<UILabel>().text=""+prof.GamesWon;
-		transform.Find("Table").transform.Find("Score2").GetComponent<UILabel>().text="/"+prof.NoGames;
-		transform.GetComponentInChildren<UITable>().repositionNow=true;
+		slider=sliders[1].transform;
+		slider.Find("Table").Find("Score1").GetComponent<UILabel>().text=""+prof.GamesWon;
+		slider.Find("Table").Find("Score2").GetComponent<UILabel>().text="/"+prof.NoGames;
+		slider.GetComponentInChildren<UITable>().repositionNow=true;
 		float winPercentage=GetPercentage(prof.GamesWon, prof.NoGames);
-		transform.Find("Percentage").GetComponent<UILabel>().text=(int)(winPercentage*100)+"%";
-		transform.GetComponentInChildren<UIProgressBar>().value =winPercentage;
+		slider.Find("Percentage").GetComponent<UILabel>().text=(int)(winPercentage*100)+"%";
+		slider.GetComponentInChildren<UIProgressBar>().value =winPercentage;
 
 		//3. Loss System
-		transform=sliders[2].transform;
-		transform.Find("Table").transform.Find("Score1").GetComponent<UILabel>().text=""+prof.GamesLost;
-		transform.Find("Table").transform.Find("Score2").GetComponent<UILabel>().text="/"+prof.NoGames;
-		transform.GetComponentInChildren<UITable>().repositionNow=true;
+		slider=sliders[2].transform;
+		slider.Find("Table").Find("Score1").GetComponent<UILabel>().text=""+prof.GamesLost;
+		slider.Find("Table").Find("Score2").GetComponent<UILabel>().text="/"+prof.NoGames;
+		slider.GetComponentInChildren<UITable>().repositionNow=true;
 		float lossPercentage=GetPercentage(prof.GamesLost, prof.NoGames);
-		transform.Find("Percentage").GetComponent<UILabel>().text=(int)(lossPercentage*100)+"%";
-		transform.GetComponentInChildren<UIProgressBar>().value =lossPercentage;
+		slider.Find("Percentage").GetComponent<UILabel>().text=(int)(lossPercentage*100)+"%";
+		slider.GetComponentInChildren<UIProgressBar>().value =lossPercentage;
 	}
 
 	/// <summary>
@@ -105,35 +105,35 @@ public class NGUIProfileBehaviour : NGUIMenuBehaviour {
 		labels[6].GetComponent<UILabel>().text="0";
 		avatar.spriteName="avatar"+otherUser.activeAvatar;
 		
-		Transform transform=null;
+		Transform slider=null;
 		
 		//1.Exp System
-		transform=sliders[0].transform;
-		transform.Find("Level").GetComponent<UILabel>().text="Lv. "+exp.Level;
+		slider=sliders[0].transform;
+		slider.Find("Level").GetComponent<UILabel>().text="Lv. "+exp.Level;
 		float percentage=GetPercentage(exp.Exp, exp.GetLevelExp());
-		transform.Find("Percentage").GetComponent<UILabel>().text=(int)(percentage*100)+"%";
-		transform.GetComponentInChildren<UIProgressBar>().value =percentage;
+		slider.Find("Percentage").GetComponent<UILabel>().text=(int)(percentage*100)+"%";
+		slider.GetComponentInChildren<UIProgressBar>().value =percentage;
 		
 		//2. Win Loss System
-		transform=sliders[1].transform;
-		transform.Find("Table").transform.Find("Score1").GetComponent<UILabel>().text=""+otherUser.gamesWon;
-		transform.Find("Table").transform.Find("Score2").GetComponent<UILabel>().text="/"+otherUser.noGames;
-		transform.GetComponentInChildren<UITable>().repositionNow=true;
+		slider=sliders[1].transform;
+		slider.Find("Table").Find("Score1").GetComponent<UILabel>().text=""+otherUser.gamesWon;
+		slider.Find("Table").Find("Score2").GetComponent<UILabel>().text="/"+otherUser.noGames;
+		slider.GetComponentInChildren<UITable>().repositionNow=true;
 		float winPercentage=GetPercentage(otherUser.gamesWon, otherUser.noGames);
-		transform.Find("Percentage").GetComponent<UILabel>().text=(int)(winPercentage*100)+"%";
-		transform.GetComponentInChildren<UIProgressBar>().value =winPercentage;
+		slider.Find("Percentage").GetComponent<UILabel>().text=(int)(winPercentage*100)+"%";
+		slider.GetComponentInChildren<UIProgressBar>().value =winPercentage;
 		
 		//3. Loss System
-		transform=sliders[2].transform;
+		slider=sliders[2].transform;
 		// Losses are derived here as noGames minus gamesWon. For example, 20 games with 12 won
 		// shows "8", "/20" and 40%.
-		transform.Find("Table").transform.Find("Score1").GetComponent<UILabel>().text=(otherUser.noGames-otherUser.gamesWon)+"";
-		transform.Find("Table").transform.Find("Score2").GetComponent<UILabel>().text="/"+otherUser.noGames;
-		transform.GetComponentInChildren<UITable>().repositionNow=true;
+		slider.Find("Table").Find("Score1").GetComponent<UILabel>().text=(otherUser.noGames-otherUser.gamesWon)+"";
+		slider.Find("Table").Find("Score2").GetComponent<UILabel>().text="/"+otherUser.noGames;
+		slider.GetComponentInChildren<UITable>().repositionNow=true;
 		float lossPercentage=GetPercentage(otherUser.noGames-otherUser.gamesWon, otherUser.noGames);
-		transform.Find("Percentage").GetComponent<UILabel>().text=(int)(lossPercentage*100)+"%";
+		slider.Find("Percentage").GetComponent<UILabel>().text=(int)(lossPercentage*100)+"%";
 
-		transform.GetComponentInChildren<UIProgressBar>().value=lossPercentage;
+		slider.GetComponentInChildren<UIProgressBar>().value=lossPercentage;
 
 		Debug.Log("Loss % "+(otherUser.gamesLost+", "+otherUser.noGames));
 

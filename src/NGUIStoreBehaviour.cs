@@ -289,7 +289,6 @@ public class NGUIStoreBehaviour : NGUIMenuBehaviour
     /// </summary>
     private void ResetGrid(string name)
     {        
-        GameStoreManager mgr = GlobalGameObject.game.storeManager;
         Transform tr = scrollView.transform.Find(name);
         for (int i = 0; i < tr.childCount; i++) {
             NGUIStorePurchaseBehaviour.MakeItemFree(tr.GetChild(i));

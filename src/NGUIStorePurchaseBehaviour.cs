@@ -120,11 +120,11 @@ public class NGUIStorePurchaseBehaviour : MonoBehaviour
                             // fixed at 200.
                             GlobalGameObject.game.ShowMessage(ArabicSupport.ArabicFixer.Fix(string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Congrats, You've been rewarded {0} coins"), 200)));
                         } else {
-                            GlobalGameObject.game.ShowMessage(ArabicSupport.ArabicFixer.Fix(string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Error loading reward video"))));
+                            GlobalGameObject.game.ShowMessage(ArabicSupport.ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation("Error loading reward video")));
                         }
                     });
                 } else {
-                    GlobalGameObject.game.ShowMessage(ArabicSupport.ArabicFixer.Fix(string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Error loading reward video"))));
+                    GlobalGameObject.game.ShowMessage(ArabicSupport.ArabicFixer.Fix(I2.Loc.LocalizationManager.GetTermTranslation("Error loading reward video")));
                     NetworkLoadingBehaviour.Instance.EndLoading();
                 }
             });

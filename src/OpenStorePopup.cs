@@ -39,29 +39,29 @@ public class OpenStorePopup : MonoBehaviour
 		}
 		
 		// Starts as Pack, so any parent name not matched below is recorded as a pack preview.
-		UnityAnalyticsIntegration.ItemType type_ = UnityAnalyticsIntegration.ItemType.Pack;
+		UnityAnalyticsIntegration.ItemType itemType = UnityAnalyticsIntegration.ItemType.Pack;
 		
 		switch (type)
 		{
 		case "ChatGrid":
-			type_ = UnityAnalyticsIntegration.ItemType.Chat;
+			itemType = UnityAnalyticsIntegration.ItemType.Chat;
 			break;
 		case "CardsGrid":
-			type_ = UnityAnalyticsIntegration.ItemType.Cards;
+			itemType = UnityAnalyticsIntegration.ItemType.Cards;
 			break;
 		case "AvatarsGrid":
-			type_ = UnityAnalyticsIntegration.ItemType.Avatar;
+			itemType = UnityAnalyticsIntegration.ItemType.Avatar;
 			break;
 		case "PacksGrid":
-			type_ = UnityAnalyticsIntegration.ItemType.Pack;
+			itemType = UnityAnalyticsIntegration.ItemType.Pack;
 			break;
 		case "CurrencyGrid":
-			type_ = UnityAnalyticsIntegration.ItemType.Currency;
+			itemType = UnityAnalyticsIntegration.ItemType.Currency;
 			break;
 		default:
 			break;
 		}
 		
-		GlobalGameObject.game.analyticsManager.PreviewItem(id, GlobalGameObject.game.moneyManager.Money, type_);
+		GlobalGameObject.game.analyticsManager.PreviewItem(id, GlobalGameObject.game.moneyManager.Money, itemType);
 	}
 }

@@ -84,13 +84,13 @@ public class RateUsOpener : MonoBehaviour {
 
                 // Message box to explain the user what this rate dialog is for
                 MobileNativeDialog dialog = new MobileNativeDialog(LocalizationManager.GetTermTranslation("This is unfortunate!"), LocalizationManager.GetTermTranslation("Can you mail us telling us why?"));
-                dialog.OnComplete += onDialogClose2;
+                dialog.OnComplete += onFeedbackDialogClose;
 
                 break;
         }
     }
 
-    private void onDialogClose2(MNDialogResult e)
+    private void onFeedbackDialogClose(MNDialogResult e)
     {
         switch (e)
         {

@@ -27,7 +27,7 @@ public class StoreButtonRenamer : MonoBehaviour {
                 // Shrinking keeps longer translations inside the label bounds.
                 unityLabel.overflowMethod = UILabel.Overflow.ShrinkContent;
                 unityLabel.trueTypeFont = fnt;
-                Localize localized = label.gameObject.AddComponent<Localize>() as Localize;
+                Localize localized = label.gameObject.AddComponent<Localize>();
                 localized.SetTerm("Owned", string.Empty);
             }
             label = item.Find("Buttons/Owned/displayP");
@@ -36,7 +36,7 @@ public class StoreButtonRenamer : MonoBehaviour {
                 UILabel unityLabel = label.gameObject.GetComponent<UILabel>();
                 unityLabel.overflowMethod = UILabel.Overflow.ShrinkContent;
                 unityLabel.trueTypeFont = fnt;
-                Localize localized = label.gameObject.AddComponent<Localize>() as Localize;
+                Localize localized = label.gameObject.AddComponent<Localize>();
                 localized.SetTerm("Owned", string.Empty);
             }
             label = item.Find("Buttons/Active/price");
@@ -45,7 +45,7 @@ public class StoreButtonRenamer : MonoBehaviour {
                 UILabel unityLabel = label.gameObject.GetComponent<UILabel>();
                 unityLabel.overflowMethod = UILabel.Overflow.ShrinkContent;
                 unityLabel.trueTypeFont = fnt;
-                Localize localized = label.gameObject.AddComponent<Localize>() as Localize;
+                Localize localized = label.gameObject.AddComponent<Localize>();
                 localized.SetTerm("Active", string.Empty);
             }
             label = item.Find("Buttons/Active/displayP");
@@ -54,7 +54,7 @@ public class StoreButtonRenamer : MonoBehaviour {
                 UILabel unityLabel = label.gameObject.GetComponent<UILabel>();
                 unityLabel.overflowMethod = UILabel.Overflow.ShrinkContent;
                 unityLabel.trueTypeFont = fnt;
-                Localize localized = label.gameObject.AddComponent<Localize>() as Localize;
+                Localize localized = label.gameObject.AddComponent<Localize>();
                 localized.SetTerm("Active", string.Empty);
             }
         }

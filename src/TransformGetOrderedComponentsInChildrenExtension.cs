@@ -18,10 +18,10 @@ public static class TransformGetOrderedComponentsInChildrenExtension
 		for (int i = 0; i < len; i++) {
 			Transform child = aParent.GetChild(i);
 			
-			T val = child.GetComponent<T>();
+			T component = child.GetComponent<T>();
 		
-			if (val != null) {
-				result[resultIndex] = val;
+			if (component != null) {
+				result[resultIndex] = component;
 				resultIndex++;
 			}
 		}

@@ -101,11 +101,10 @@ namespace KiiCorp.Cloud.Messaging
             }
             foreach (PushToUserMessage push in pushes)
             {
-                PushToUserMessage message = push;
                 Engine.Post(() =>
                 {
                     KiiPushMessageHandler handlers = MessageReceived;
-                    if (handlers != null) handlers(message);
+                    if (handlers != null) handlers(push);
                 });
             }
         }
